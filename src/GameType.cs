@@ -1,0 +1,11 @@
+using Microsoft.Xna.Framework;
+
+namespace PRIRATIX
+{
+    public enum GameType
+    {
+        QUICK_LEAGUE,
+        QUICK_TOURNAMENT,
+        CAREER
+    }
+}

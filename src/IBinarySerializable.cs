@@ -1,0 +1,8 @@
+namespace PRIRATIX
+{
+    interface IBinarySerializable
+    {
+        void BinaryWrite();
+        void BinaryRead();
+    }
+}

@@ -1,0 +1,6 @@
+using Microsoft.Xna.Framework;
+
+namespace PRIRATIX
+{
+    public delegate void SimpleCallBackFunction();
+}
