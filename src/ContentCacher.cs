@@ -65,11 +65,11 @@ namespace PRIRATIX
         {
             string folderName="GUI";
 
-            string[] paths = Directory.GetFiles("Content\\"+folderName);
+            string[] paths = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Content", folderName));
 
             for(int i=0;i<paths.Length;++i)
             {
-                paths[i]=folderName+"\\"+ Path.GetFileNameWithoutExtension(paths[i]);
+                paths[i]=folderName+"/"+ Path.GetFileNameWithoutExtension(paths[i]);
             }
 
             foreach (string s in paths)

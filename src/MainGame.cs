@@ -118,6 +118,7 @@ namespace PRIRATIX
         {
             GraphicsAdapter adapter = e.GraphicsDeviceInformation.Adapter;
             SurfaceFormat format = adapter.CurrentDisplayMode.Format;
+            e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
 
         }
 
