@@ -1,0 +1,38 @@
+// Placeholder: the stadium's material effect (every stadium mesh part). ModelMesh.Draw sets no matrices, so the
+// effect takes its camera from the effect pool (mViewProjection, mView); geometry is in world space.
+// Blank shading; parameters as the code uses them.
+float4x4 mViewProjection;
+float4x4 mView;
+float3 Color;
+texture Texture;
+texture EnvironmentMap;
+sampler TextureSampler = sampler_state { Texture = <Texture>; };
+sampler EnvironmentSampler = sampler_state { Texture = <EnvironmentMap>; };
+
+struct VSOutput
+{
+    float4 Position : POSITION0;
+    float2 TexCoord : TEXCOORD0;
+};
+
+VSOutput VS(float4 position : POSITION0, float2 texCoord : TEXCOORD0)
+{
+    VSOutput output;
+    output.Position = mul(position, mViewProjection);
+    output.TexCoord = texCoord;
+    return output;
+}
+
+float4 PS(VSOutput input) : COLOR0
+{
+    return tex2D(TextureSampler, input.TexCoord) * float4(Color, 1) + tex2D(EnvironmentSampler, input.TexCoord) * 0;
+}
+
+technique StadiumMaterial
+{
+    pass P0
+    {
+        VertexShader = compile vs_2_0 VS();
+        PixelShader = compile ps_2_0 PS();
+    }
+}
