@@ -363,4 +363,12 @@ namespace PRIRATIX
             LineChangePlayer = null;
         }
     }
+
+    /// <summary>
+    /// The values of Actor.Role.
+    /// </summary>
+    public static class ActorRole
+    {
+        public const int WingL = 1, WingR = 2, DefenderL = 3, DefenderR = 4, Center = 5;
+    }
 }

@@ -686,7 +686,7 @@ namespace PRIRATIX
                 {
 
 
-                    Vector3 position = actor.Physics.PrimitiveList[(int)ActorDefinition.SPINE2].Position + Vector3.Up * (.45f + (float)Math.Sin(MainGame.GameTimeStamp * .01f) * .05f);
+                    Vector3 position = actor.Physics.TargetPrimitives[1].Position + Vector3.Up * (.45f + (float)Math.Sin(MainGame.GameTimeStamp * .01f) * .05f);
                     Vector3 v = Graphics.GFXDevice.Viewport.Project(position, GamePlay.MainCamera.ProjectionMatrix, GamePlay.MainCamera.ViewMatrix, Matrix.Identity);
 
                     XBoxPad pad = actor.GetPad();

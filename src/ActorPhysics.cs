@@ -12,7 +12,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using CustomGeometryPrimitives;
 
 
 namespace PRIRATIX

@@ -354,8 +354,8 @@ namespace PRIRATIX
                     Matrix transform = keyframe.Transform;
                     // Other bones take the keyframe's rotation with their bind-pose translation.
                     // The two hand bones keep the keyframe's own translation.
-                    if (keyframe.Bone != PRIRATIXPlayer.HandRBone
-                        && keyframe.Bone != PRIRATIXPlayer.HandLBone)
+                    if (keyframe.Bone != (int)ActorPhysics.Bones.R_HAND
+                        && keyframe.Bone != (int)ActorPhysics.Bones.L_HAND)
                     {
                         transform.Translation = skinningData.BindPose[keyframe.Bone].Translation;
                     }

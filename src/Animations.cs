@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using SkinnedModel;
 using PRIRATIX.Debug;
-using PRIRATIX.Rendering;
 
 namespace PRIRATIX
 {

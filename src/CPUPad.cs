@@ -25,6 +25,17 @@ namespace PRIRATIX
 			get { return Vector2.Zero; }
 		}
 
+		// The CPU only queues presses (IsQueued); it holds no button down.
+		public override bool IsDown(Actions action)
+		{
+			return false;
+		}
+
+		public override bool WasDown(Actions action)
+		{
+			return false;
+		}
+
 		#endregion
 
 		#region Inputs

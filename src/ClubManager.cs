@@ -65,7 +65,7 @@ namespace PRIRATIX
             Stream stream = TitleContainer.OpenStream("Content/ExportedPlayers.csv");
 
             ClubPlayer.Skills[] skillTypes = new ClubPlayer.Skills[5] 
-                { ClubPlayer.Skills.CHECK_POSITION, ClubPlayer.Skills.SHOT_POWER, ClubPlayer.Skills.SHOT_ACCURACY, ClubPlayer.Skills.BODY_CHECKING, ClubPlayer.Skills.BALLHANDLING };
+                { ClubPlayer.Skills.SPEED, ClubPlayer.Skills.SHOT_POWER, ClubPlayer.Skills.SHOT_ACCURACY, ClubPlayer.Skills.BODY_CHECKING, ClubPlayer.Skills.BALLHANDLING };
 
             using (StreamReader reader = new StreamReader(stream))
             {

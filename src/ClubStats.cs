@@ -209,8 +209,8 @@ namespace PRIRATIX
             }
 
             // increase career stats regardless if it's a playoff game or not
-            m_Club.CareerStats[(int)CareerStat.GAMES_PLAYED]++;
-            m_Club.SeasonStats[(int)CareerStat.GAMES_PLAYED]++;
+            m_Club.CareerStats[(int)Club.ResultStats.Games]++;
+            m_Club.SeasonStats[(int)Club.ResultStats.Games]++;
 
             // player the game, now decide if they won, lost or drew!
             if (match.IsDraw())
@@ -227,8 +227,8 @@ namespace PRIRATIX
                 }
 
                 // increase career stats again - but this time only for a winner
-                m_Club.CareerStats[(int)CareerStat.GAMES_WON]++;
-                m_Club.SeasonStats[(int)CareerStat.GAMES_WON]++;
+                m_Club.CareerStats[(int)Club.ResultStats.Wins]++;
+                m_Club.SeasonStats[(int)Club.ResultStats.Wins]++;
             }
             else if (match.Loser == m_Club)
             {
@@ -238,8 +238,8 @@ namespace PRIRATIX
                 }
 
                 // increase career stats again - but this time only for a loser
-                m_Club.CareerStats[(int)CareerStat.GAMES_LOST]++;
-                m_Club.SeasonStats[(int)CareerStat.GAMES_LOST]++;
+                m_Club.CareerStats[(int)Club.ResultStats.Losses]++;
+                m_Club.SeasonStats[(int)Club.ResultStats.Losses]++;
             }
             else
             {

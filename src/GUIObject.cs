@@ -25,7 +25,8 @@ namespace PRIRATIX
         {
             None,
             FadeIn,
-            DefaultValue
+            DefaultValue,
+            AlwaysFull
         }
 
         public enum SlideTypes

@@ -427,7 +427,7 @@ namespace PRIRATIX
             Vector2 origin = fontToUse.MeasureString(label);
             origin.Y /= 2f;
             origin.X = 0f;
-            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (byte)(color.A * CurrentAlpha * 0.4f)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (int)(byte)(color.A * CurrentAlpha * 0.4f)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(fontToUse, label, position, new Color(color.R, color.G, color.B, (byte)(color.A * CurrentAlpha)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
         }
 
@@ -459,7 +459,7 @@ namespace PRIRATIX
             Vector2 position = new Vector2(Graphics.GFXDevice.Viewport.Width * x, Graphics.GFXDevice.Viewport.Height * y);
             Vector2 origin = fontToUse.MeasureString(label);
             origin.Y /= 2f;
-            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (byte)(255f * CurrentAlpha * 0.4f)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (int)(byte)(255f * CurrentAlpha * 0.4f)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(fontToUse, label, position, new Color(color.R, color.G, color.B, (byte)(255f * CurrentAlpha)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
         }
 
@@ -475,7 +475,7 @@ namespace PRIRATIX
             SlideEffect(ref x, ref y);
             Vector2 position = new Vector2(Graphics.GFXDevice.Viewport.Width * x, Graphics.GFXDevice.Viewport.Height * y);
             Vector2 origin = fontToUse.MeasureString(label) / 2f;
-            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (byte)(color.A * CurrentAlpha * 0.4f)), 0f, origin, scale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (int)(byte)(color.A * CurrentAlpha * 0.4f)), 0f, origin, scale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(fontToUse, label, position, new Color(color.R, color.G, color.B, (byte)(color.A * CurrentAlpha)), 0f, origin, scale, SpriteEffects.None, 0f);
         }
 
@@ -488,7 +488,7 @@ namespace PRIRATIX
             Vector2 origin = fontToUse.MeasureString(label);
             origin.X = 0f;
             origin.Y *= 0.9f;
-            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (byte)(color.A * CurrentAlpha * 0.4f)), 0f, origin, scale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (int)(byte)(color.A * CurrentAlpha * 0.4f)), 0f, origin, scale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(fontToUse, label, position, new Color(color.R, color.G, color.B, (byte)(color.A * CurrentAlpha)), 0f, origin, scale, SpriteEffects.None, 0f);
         }
 
@@ -499,7 +499,7 @@ namespace PRIRATIX
             SlideEffect(ref x, ref y);
             Vector2 position = new Vector2(Graphics.GFXDevice.Viewport.Width * x, Graphics.GFXDevice.Viewport.Height * y);
             Vector2 origin = fontToUse.MeasureString(label) / 2f;
-            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (byte)(255f * CurrentAlpha * 0.4f)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(fontToUse, label, position + new Vector2(m_ShadowOffset, m_ShadowOffset), new Color(0, 0, 0, (int)(byte)(255f * CurrentAlpha * 0.4f)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(fontToUse, label, position, new Color(color.R, color.G, color.B, (byte)(255f * CurrentAlpha)), 0f, origin, Graphics.FontScale, SpriteEffects.None, 0f);
         }
 

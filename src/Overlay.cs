@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PRIRATIX.Input;
 using PRIRATIX.Debug;
 using System.Xml.Serialization;
 
 namespace PRIRATIX
 {
-    public delegate void CallBackFunction( GUIObject obj );
 
     public class MenuButton : GUIObject
     {

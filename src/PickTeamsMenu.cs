@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using PRIRATIX.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

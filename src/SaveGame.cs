@@ -303,7 +303,7 @@ namespace PRIRATIX
             {
                 return "CAREER_";
             }
-            else if (type == GameType.LEAGUE)
+            else if (type == GameType.QUICK_LEAGUE)
             {
                 return "LEAGUE_";
             }

@@ -105,7 +105,7 @@ namespace PRIRATIX
                     menu.DrawTexture(m_SideArrows, Right, Top, Height, Height, Color.White);
                 alpha = 255;
             }
-            Color tint = new Color(1, 1, 1, (byte)alpha);
+            Color tint = new Color(1, 1, 1, (int)(byte)alpha);
             float halfWidth = Width / 2;
             menu.DrawTexture(m_BackTexture, Position.X, Top, halfWidth, Height, tint);
 

@@ -140,14 +140,11 @@ namespace PRIRATIX
             //Update the action button
             m_actionMap[(int)Actions.MENU_ACCEPT] = Buttons.A;
             m_actionMap[(int)Actions.MENU_BACK] = Buttons.B;
-            m_actionMap[(int)Actions.MENU_TAB] = Buttons.Y;
-            m_actionMap[(int)Actions.MENU_CLEAR] = Buttons.X;
-            m_actionMap[(int)Actions.ON_DEFENSE] = Buttons.A;
-            m_actionMap[(int)Actions.ON_PASSING] = Buttons.B;
-            m_actionMap[(int)Actions.ON_BODYCHECK] = Buttons.Y;
-            m_actionMap[(int)Actions.ON_PASS_CHARGE] = Buttons.RightShoulder;
-            m_actionMap[(int)Actions.ON_PASS_LIGHT] = Buttons.LeftShoulder;
-            m_actionMap[(int)Actions.ON_BOOST] = Buttons.Start;
+            m_actionMap[(int)Actions.MENU_BUTTON_3] = Buttons.X;
+            m_actionMap[(int)Actions.LIGHT] = Buttons.A;
+            m_actionMap[(int)Actions.HEAVY] = Buttons.B;
+            m_actionMap[(int)Actions.JUMP] = Buttons.Y;
+            m_actionMap[(int)Actions.PAUSE] = Buttons.Start;
             m_currentGamePadState = GamePad.GetState(m_PlayerIndex);
             m_previousGamePadState = m_currentGamePadState;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using PRIRATIX.Input;
 
 using PRIRATIX.BrainState;
 namespace PRIRATIX.BrainState
@@ -145,7 +144,7 @@ namespace PRIRATIX.BrainState
 
         internal void InitAreas()
         {
-            if ( Client.Role == Actor.Roles.WingR || Client.Role == Actor.Roles.CenterStriker )
+            if ( Client.Role == ActorRole.WingR || Client.Role == ActorRole.Center )
             {
                 OTHER_SIDE = RIGHT_SIDE;
                 MY_SIDE = LEFT_SIDE;
