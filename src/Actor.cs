@@ -49,8 +49,8 @@ namespace PRIRATIX
             get { return Math.Max(0, (float)CurrentHP / (float)MaxHP); }
         }
 
-        public bool IsEasyAI = false;
-        public bool IsHardAI = false;
+        public bool IsEasyAI { get { return MyTeam.IsEasyAI; } }
+        public bool IsHardAI { get { return MyTeam.IsHardAI; } }
         public float Height = 0f;   // This is the height ratio of the actor.
 
         string m_Name;          //The display name for the in-game character.

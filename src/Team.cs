@@ -6,7 +6,7 @@ namespace PRIRATIX
 {
     public class Team
     {
-        public Options.DifficultyType AI_Difficulty = Options.DifficultyType.Normal;
+        public Options.DifficultyType AI_Difficulty = Options.Difficulty;
         public const int NUM_PLAYERS_PER_TEAM = 6;
         public Club Club;
         public float Direction;

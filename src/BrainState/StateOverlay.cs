@@ -160,7 +160,8 @@ namespace PRIRATIX.BrainState
             }
         }
 
-        internal Side OTHER_SIDE = LEFT_SIDE;
+        // Null until InitAreas picks the sides for the client's role.
+        internal Side OTHER_SIDE = null;
         internal Side MY_SIDE = LEFT_SIDE;
         internal Side OTHER_WING = LEFT_WING;
         internal Side MY_WING = LEFT_WING;
