@@ -151,6 +151,7 @@ namespace PRIRATIX
                         }
 
                         currentClub.AddPlayer(addPlayer);
+                        currentClub.CalculateOverallRating();
                     }
                 }
 

@@ -55,8 +55,9 @@ namespace PRIRATIX
             SwitchToMenu(new LoadGameMenu());
         }
 
-        private void DeleteGamePressed(object unused)
+        private void DeleteGamePressed(object answer)
         {
+            if ((string)answer != "YES") return;
             SaveGame.DeleteSaveSlot(m_SelectedSlot);
             int save_slot_start = MenuObjects.IndexOf(GetItemByID(SLOT_INDEX_START));
             ((MenuObjects[save_slot_start + m_SelectedSlot] as DoubleLabel)).CaptionLeft = SaveGame.SaveSlots[m_SelectedSlot].Description;
