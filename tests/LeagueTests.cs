@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Microsoft.Xna.Framework;
+using PRIRATIX;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// The rules the league rests on, on the game's own classes: the schedule read from the CSV,
+    /// simulated games and their stats, standings, the playoffs and the career's save format.
+    /// </summary>
+    [Collection("Game")]
+    public class LeagueRuleTests : IDisposable
+    {
+        public LeagueRuleTests(GameFixture game)
+        {
+            ClubManager.LoadDefaultClubs();
+            League.Init();
+            League.Round = 0;
+            League.HumanGames = 0;
+        }
+
+        public void Dispose()
+        {
+            ClubManager.LoadDefaultClubs();
+        }
+
+        static Club ClubNamed(string city)
+        {
+            return ClubManager.Clubs.First(c => c.Name.StartsWith(city));
+        }
+
+        [Fact]
+        public void NewCareerSplitsTheClubsEastAndWestAndReadsTheScheduleFromTheCsvWithRatedClubs()
+        {
+            Assert.Equal(new[] { "Boston", "Buffalo", "Philadelphia", "Rochester", "Toronto" }, League.Pools[0].GetStandingsAsClubList().Select(c => c.Name.Split(' ')[0]).OrderBy(n => n));
+            Assert.Equal(new[] { "Calgary", "Colorado", "Edmonton", "Minnesota", "Washington" }, League.Pools[1].GetStandingsAsClubList().Select(c => c.Name.Split(' ')[0]).OrderBy(n => n));
+
+            string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Content", "Schedule.csv"));
+            Assert.Equal(lines.Length, League.Sched.AllMatches.Count);
+            for (int i = 0; i < lines.Length; i++)
+            {
+                Match match = League.Sched.AllMatches[i];
+                string[] cells = lines[i].Split(',');
+                Assert.Equal(cells[0] + " " + cells[2], match.HomeTeam.Name.Split(' ')[0] + " " + match.VisitorTeam.Name.Split(' ')[0]);
+                Assert.False(match.IsCompleted());
+            }
+            Assert.Same(League.Sched, League.RegularSeasonSchedule);
+
+            // Every club is rated from its players' skills, as a loaded career's clubs are.
+            foreach (Club club in ClubManager.Clubs)
+            {
+                Assert.Equal((int)(club.Players.Sum(p => p.Skill.Sum()) / (club.Players.Count * 5f)), club.OverallRating);
+            }
+        }
+        [Fact]
+        public void ASimulatedSeasonPlaysEveryGameToAWinnerAndCreditsEachGoalAndAssistToThePlayers()
+        {
+            League.Sched.SimulateToNextHumanMatch();
+
+            Assert.True(League.Sched.IsComplete());
+            foreach (Match match in League.Sched.AllMatches)
+            {
+                Assert.True(match.IsCompleted());
+                Assert.NotEqual(match.HomeScore, match.VisitorScore);
+                Assert.InRange(match.HomeScore + match.VisitorScore, 5 * Options.QuarterLength, 5 * Options.QuarterLength + 1);
+            }
+            foreach (ClubStats cs in League.Pools.SelectMany(pool => pool.GetStandings()))
+            {
+                List<Match> games = League.Sched.GetClubMatches(cs.Club);
+                Assert.Equal(games.Count(m => m.Winner == cs.Club), cs.Wins);
+                Assert.Equal(games.Count(m => m.Loser == cs.Club), cs.Losses);
+                Assert.Equal(games.Sum(m => m.HomeTeam == cs.Club ? m.HomeScore : m.VisitorScore), cs.GoalsFor);
+                Assert.Equal(games.Sum(m => m.HomeTeam == cs.Club ? m.VisitorScore : m.HomeScore), cs.GoalsAgainst);
+                Assert.Equal(cs.GoalsFor, cs.Club.Players.Sum(p => p.SeasonStats.Goals));
+                Assert.Equal(cs.GoalsFor, cs.Club.Players.Sum(p => p.SeasonStats.Assists));
+            }
+
+            // Goals go by the cubed ratings: a club rated 90 beats one rated 30 home or away.
+            Club strong = ClubNamed("Toronto"), weak = ClubNamed("Calgary");
+            strong.OverallRating = 90;
+            weak.OverallRating = 30;
+            for (int i = 0; i < 10; i++)
+            {
+                Match match = i % 2 == 0 ? new Match(League.GetClubStats(weak), League.GetClubStats(strong), 100 + i) : new Match(League.GetClubStats(strong), League.GetClubStats(weak), 100 + i);
+                match.Simulate();
+                Assert.Same(strong, match.Winner);
+            }
+        }
+
+        [Fact]
+        public void StandingsRankByPointsThenGoalRatioThenTheHumanClub()
+        {
+            ClubStats toronto = League.GetClubStats(ClubNamed("Toronto")), buffalo = League.GetClubStats(ClubNamed("Buffalo")),
+                rochester = League.GetClubStats(ClubNamed("Rochester")), boston = League.GetClubStats(ClubNamed("Boston")),
+                philadelphia = League.GetClubStats(ClubNamed("Philadelphia"));
+            toronto.Club.IsHumanControlled = true;
+            new Match(boston, toronto, 0).Report(6, 5);
+            new Match(buffalo, boston, 1).Report(5, 6);
+            new Match(rochester, philadelphia, 2).Report(9, 1);
+            new Match(philadelphia, buffalo, 3).Report(2, 3);
+            new Match(toronto, philadelphia, 4).Report(5, 4);
+
+            Assert.Equal(new[] { boston, rochester, toronto, buffalo, philadelphia }, League.Pools[0].GetStandings());
+            Assert.Equal(new[] { 2, 0, 12, 10 }, new[] { boston.Wins, boston.Losses, boston.GoalsFor, boston.GoalsAgainst });
+            Assert.Equal("0.500", toronto.WinningPercentageString);
+        }
+
+        static void PlayHumanGame(bool win)
+        {
+            Match match = League.Sched.GetNextHumanControlledMatch();
+            bool home = match.HomeTeam.IsHumanControlled;
+            match.Report(home == win ? 6 : 5, home == win ? 5 : 6);
+            League.HumanGames++;
+            League.OnHumanMatchOver();
+        }
+
+        [Fact]
+        public void PlayoffsSeedOneAgainstFourAndTwoAgainstThreeThenPlayOnToTheFinalAfterTheHumanClubIsOut()
+        {
+            Club human = ClubNamed("Boston");
+            human.IsHumanControlled = true;
+            while (League.Round == 0)
+            {
+                PlayHumanGame(true);
+            }
+
+            Assert.Equal(9, League.HumanGames);
+            Assert.Equal("Playoffs Round 1", League.RoundDescription);
+            List<Match> playoffs = League.Sched.AllMatches;
+            Assert.Equal(7, playoffs.Count);
+            for (int pool = 0; pool < 2; pool++)
+            {
+                List<Club> seeds = League.Pools[pool].GetStandingsAsClubList();
+                Assert.Equal(new[] { seeds[0], seeds[3], seeds[1], seeds[2] }, new[] { playoffs[2 * pool].HomeTeam, playoffs[2 * pool].VisitorTeam, playoffs[2 * pool + 1].HomeTeam, playoffs[2 * pool + 1].VisitorTeam });
+            }
+            Assert.Same(human, playoffs[0].HomeTeam);
+            Assert.True(playoffs.Skip(4).All(m => m.HomeTeamStats == null) && playoffs[6].IsChampionship);
+
+            PlayHumanGame(true);
+            Assert.Equal("Playoff Semi-Finals", League.RoundDescription);
+            Assert.True(playoffs.Take(4).All(m => m.IsCompleted()));
+            Assert.Equal(new[] { human, playoffs[1].Winner, playoffs[2].Winner, playoffs[3].Winner }, new[] { playoffs[4].HomeTeam, playoffs[4].VisitorTeam, playoffs[5].HomeTeam, playoffs[5].VisitorTeam });
+
+            PlayHumanGame(false);
+            Assert.True(League.SeasonOver);
+            Assert.Equal("End of Season", League.RoundDescription);
+            Assert.Equal(new[] { playoffs[4].Winner, playoffs[5].Winner }, new[] { playoffs[6].HomeTeam, playoffs[6].VisitorTeam });
+            Assert.True(playoffs[6].IsCompleted() && playoffs[6].Winner != human);
+        }
+
+        static string Digest()
+        {
+            StringBuilder text = new StringBuilder(League.Round + " " + League.HumanGames + " " + League.RoundDescription + "\n");
+            foreach (Club club in ClubManager.Clubs)
+            {
+                text.Append(club.ID + club.Name + club.IsHumanControlled + club.HomeColor1 + club.HomeColor2 + club.VisitorColor1 + club.VisitorColor2 + club.OverallRating + "\n");
+                foreach (ClubPlayer p in club.Players)
+                {
+                    text.Append(p.FullName + p.Number + p.Position + p.IsDarkSkinned + string.Join("/", p.Skill) + " " + p.SeasonStats.Goals + "+" + p.SeasonStats.Assists + ",");
+                }
+                text.Append(string.Join(",", club.GetLine(2).Select(p => p.Number)) + "\n");
+            }
+            foreach (ClubStats cs in League.Pools.SelectMany(pool => pool.GetStandings()))
+            {
+                text.Append(cs.Club.Name + cs.Wins + "-" + cs.Losses + " " + cs.GoalsFor + ":" + cs.GoalsAgainst + "\n");
+            }
+            foreach (Match m in League.Sched.AllMatches.Concat(League.RegularSeasonSchedule.AllMatches))
+            {
+                text.Append(m.HomeTeam?.Name + m.VisitorTeam?.Name + m.IsCompleted() + m.HomeScore + ":" + m.VisitorScore + m.IsChampionship + "\n");
+            }
+            return text.ToString();
+        }
+
+        static void AssertRoundTrip()
+        {
+            string before = Digest();
+            MemoryStream stream = new MemoryStream();
+            Filer.BinaryWriter = new BinaryWriter(stream);
+            League.BinaryWrite();
+            stream.Position = 0;
+            Filer.BinaryReader = new BinaryReader(stream);
+            League.BinaryRead();
+            Assert.Equal(stream.Length, stream.Position);
+            Assert.Equal(before, Digest());
+        }
+
+        [Fact]
+        public void ACareerWrittenAndReadBackIsTheSameLeagueInTheSeasonAndInThePlayoffsAndPlaysOn()
+        {
+            ClubNamed("Boston").IsHumanControlled = true;
+            ClubNamed("Calgary").HomeColor1 = Color.Pink;
+            ClubNamed("Calgary").Players[3].IsDarkSkinned = true;
+            PlayHumanGame(true);
+            PlayHumanGame(false);
+            AssertRoundTrip();
+
+            while (League.Round < 2)
+            {
+                PlayHumanGame(true);
+            }
+            AssertRoundTrip();
+
+            while (!League.SeasonOver)
+            {
+                PlayHumanGame(true);
+            }
+            Assert.Equal("Boston", League.Sched.AllMatches[6].Winner.Name.Split(' ')[0]);
+        }
+    }
+}
