@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using PRIRATIX;
 using Xunit;
 
@@ -110,7 +113,7 @@ namespace GameTests
             Assert.Equal("0.500", toronto.WinningPercentageString);
         }
 
-        static void PlayHumanGame(bool win)
+        internal static void PlayHumanGame(bool win)
         {
             Match match = League.Sched.GetNextHumanControlledMatch();
             bool home = match.HomeTeam.IsHumanControlled;
@@ -153,7 +156,7 @@ namespace GameTests
             Assert.True(playoffs[6].IsCompleted() && playoffs[6].Winner != human);
         }
 
-        static string Digest()
+        internal static string Digest()
         {
             StringBuilder text = new StringBuilder(League.Round + " " + League.HumanGames + " " + League.RoundDescription + "\n");
             foreach (Club club in ClubManager.Clubs)
@@ -210,6 +213,151 @@ namespace GameTests
                 PlayHumanGame(true);
             }
             Assert.Equal("Boston", League.Sched.AllMatches[6].Winner.Name.Split(' ')[0]);
+        }
+    }
+
+    /// <summary>
+    /// The league's jobs through its screens, from the main menu, with pad One and the trial set
+    /// to paid. Careers are written as real files under a fresh XDG_DATA_HOME.
+    /// </summary>
+    [Collection("Game")]
+    public class LeagueScreenTests : IDisposable
+    {
+        static readonly string Saves = Path.Combine(Path.GetTempPath(), "league-tests-" + Environment.ProcessId);
+        readonly GameFixture game;
+
+        public LeagueScreenTests(GameFixture game)
+        {
+            this.game = game;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Saves);
+            if (Directory.Exists(Saves))
+            {
+                Directory.Delete(Saves, true);
+            }
+            SetTrial(false);
+            ToMainMenu();
+        }
+
+        public void Dispose()
+        {
+            SetTrial(true);
+            ToMainMenu();
+            ClubManager.LoadDefaultClubs();
+        }
+
+        static void SetTrial(bool trial)
+        {
+            typeof(Guide).GetField("isTrialMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, trial);
+        }
+
+        Menu Top
+        {
+            get { return (Menu)game.Top; }
+        }
+
+        void Await<T>()
+        {
+            game.Until(() => game.Top is T && Top.IsActive());
+        }
+
+        void ToMainMenu()
+        {
+            for (int i = 0; i < 20 && !(game.Top is MainMenu && Top.IsActive()); i++)
+            {
+                if (game.Top is LeagueMenu && Top.IsActive())
+                    Pick("OnBack");
+                else if (game.Top is Menu && Top.IsActive())
+                    game.Press(game.Top is StartMenu ? Buttons.A : Buttons.B);
+                game.Frames(30);
+            }
+            Await<MainMenu>();
+        }
+
+        /// <summary>
+        /// Steps down the menu to the button bound to the callback, and presses A on it.
+        /// </summary>
+        void Pick(string callback)
+        {
+            for (int i = 0; i < 20 && Top.SelectedObject.CallBackFunctionName != callback; i++)
+            {
+                game.Press(Buttons.DPadDown);
+            }
+            game.Press(Buttons.A);
+        }
+
+        string[] Slots()
+        {
+            int first = Top.MenuObjects.IndexOf(Top.GetItemByID(2));
+            return Top.MenuObjects.Skip(first).Take(6).Select(o => ((DoubleLabel)o).CaptionLeft + " " + ((DoubleLabel)o).CaptionRight).ToArray();
+        }
+
+        void OpenCareers()
+        {
+            Pick("OnLeague");
+            Await<LoadGameMenu>();
+            game.Frames(3);
+        }
+
+        string Caption(int id)
+        {
+            return ((Label)Top.GetItemByID(id)).Caption;
+        }
+
+        void AwaitHub()
+        {
+            game.Until(() => game.Top is LeagueMenu && Top.IsActive() && !SaveGame.NeedSaving);
+        }
+
+        /// <summary>
+        /// Starts a new career on the selected slot with the first club, up to the saved hub.
+        /// </summary>
+        void NewCareer()
+        {
+            OpenCareers();
+            game.Press(Buttons.A);
+            Await<PickTeamsMenu>();
+            game.Press(Buttons.A);
+            AwaitHub();
+        }
+
+        [Fact]
+        public void LeagueEntryRefusesTheTrialThenListsSixSlotsStartsACareerAndDeletesOneOnlyAfterYes()
+        {
+            SetTrial(true);
+            Pick("OnLeague");
+            Await<DialogBox>();
+            Assert.Contains("League play is only available", string.Join(" ", Top.MenuObjects.OfType<Label>().Select(l => l.Caption)));
+            game.Press(Buttons.A);
+            Await<MainMenu>();
+            SetTrial(false);
+
+            SaveGame.ResetDevices();
+            OpenCareers();
+            Assert.True(SaveGame.DeviceReady());
+            Assert.Equal(Enumerable.Repeat("-EMPTY- ---", 6), Slots());
+            game.Press(Buttons.A);
+            Await<PickTeamsMenu>();
+            game.Press(Buttons.A);
+            AwaitHub();
+            Pick("OnBack");
+            Await<MainMenu>();
+
+            OpenCareers();
+            Assert.Equal("Toronto Lacrosse 0 games", Slots()[0]);
+            game.Press(Buttons.X);
+            Await<DialogBox>();
+            game.Press(Buttons.B);
+            Await<LoadGameMenu>();
+            Assert.Equal("Toronto Lacrosse 0 games", Slots()[0]);
+            game.Press(Buttons.X);
+            Await<DialogBox>();
+            game.Press(Buttons.A);
+            Await<LoadGameMenu>();
+            Assert.Equal("-EMPTY- ---", Slots()[0]);
+            game.Press(Buttons.B);
+            Await<MainMenu>();
+            OpenCareers();
+            Assert.Equal(Enumerable.Repeat("-EMPTY- ---", 6), Slots());
         }
     }
 }
