@@ -235,7 +235,10 @@ namespace PRIRATIX
             // while LoadingScreen is active.
             if (m_NeedsLoading)
             {
-                Initialize2();
+                // MonoGame's Run updates once (at time zero) before it shows the window; loading
+                // waits for the first update after that, so the loading screen is seen.
+                if (gameTimeParam.TotalGameTime > TimeSpan.Zero)
+                    Initialize2();
                 return;
             }
             Audio.Update();
