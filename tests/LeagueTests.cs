@@ -359,5 +359,67 @@ namespace GameTests
             OpenCareers();
             Assert.Equal(Enumerable.Repeat("-EMPTY- ---", 6), Slots());
         }
+        [Fact]
+        public void ANewCareerWithThePickedClubOpensTheHubIsSavedAndLoadsBackAsTheSameLeague()
+        {
+            OpenCareers();
+            game.Press(Buttons.DPadDown);
+            game.Press(Buttons.A);
+            Await<PickTeamsMenu>();
+            game.Press(Buttons.DPadRight);
+            game.Press(Buttons.A);
+            AwaitHub();
+            Assert.Equal("Buffalo Lacrosse", League.GetHumanClub().Name);
+            Assert.Equal(new[] { "Regular Season", "Record: 0-0" }, new[] { Caption(2), Caption(3) });
+            Match next = League.Sched.GetNextHumanControlledMatch();
+            Assert.Equal("Next Game: " + (next.HomeTeam.IsHumanControlled ? "vs " + next.VisitorTeam.Name : "at " + next.HomeTeam.Name), Caption(4));
+            string career = LeagueRuleTests.Digest();
+            Pick("OnBack");
+            Await<MainMenu>();
+
+            ClubManager.LoadDefaultClubs();
+            League.Init();
+            OpenCareers();
+            Assert.Equal("Buffalo Lacrosse 0 games", Slots()[1]);
+            game.Press(Buttons.DPadDown);
+            game.Press(Buttons.A);
+            AwaitHub();
+            Assert.Equal(career, LeagueRuleTests.Digest());
+        }
+
+        [Fact]
+        public void PlayingTheNextGameReportsItsResultSimulatesTheOtherGamesBeforeTheNextOneAndSaves()
+        {
+            NewCareer();
+            Match played = League.Sched.GetNextHumanControlledMatch();
+            Pick("OnStartGame");
+            Await<PickSidesMenu>();
+            game.Press(Buttons.DPadLeft);
+            game.Press(Buttons.A);
+            Await<OptionsMenu>();
+            Pick("OnStartGame");
+            game.Until(() => MainGame.ActiveGameScreens.OfType<GamePlay>().Any() && !MatchState.ClockStopped, 3000);
+            Assert.Same(played, MatchState.CurrentMatch);
+
+            // Match play is the exhibition's: here the last quarter's clock runs out with home ahead.
+            GamePlay.Get().HomeTeam.Score = 3;
+            GamePlay.Get().VisitorTeam.Score = 1;
+            MatchState.Quarter = 4;
+            MatchState.TimeLeft = 0.01f;
+            game.Until(() => game.Top is PostGameMenu && Top.IsActive(), 3000);
+            game.Press(Buttons.A);
+            AwaitHub();
+
+            Assert.True(played.IsCompleted());
+            Assert.Equal(new[] { 3, 1 }, new[] { played.HomeScore, played.VisitorScore });
+            Assert.Equal(played.HomeTeam.IsHumanControlled ? "Record: 1-0" : "Record: 0-1", Caption(3));
+            List<Match> season = League.Sched.AllMatches;
+            int next = season.IndexOf(League.Sched.GetNextHumanControlledMatch());
+            Assert.True(next > season.IndexOf(played) && season.Take(next).All(m => m.IsCompleted()) && !season.Skip(next).Any(m => m.IsCompleted()));
+            Pick("OnBack");
+            Await<MainMenu>();
+            OpenCareers();
+            Assert.Equal("Toronto Lacrosse 1 games", Slots()[0]);
+        }
     }
 }
