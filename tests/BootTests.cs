@@ -17,7 +17,7 @@ namespace GameTests
         [Fact]
         public void BootLoadsEverythingAndShowsTheStartMenuWithPadOneConnected()
         {
-            Assert.IsType<StartMenu>(game.Top);
+            Assert.IsType<StartMenu>(game.FirstScreen);
             Assert.True(((XBoxPad)PadManager.GetPad(0)).IsConnected);
         }
     }

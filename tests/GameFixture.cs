@@ -20,6 +20,7 @@ namespace GameTests
     public unsafe class GameFixture : IDisposable
     {
         public readonly MainGame Game;
+        public readonly GameScreen FirstScreen;
         readonly object platform;
         readonly MethodInfo pumpEvents;
         readonly PropertyInfo isActive;
@@ -37,6 +38,7 @@ namespace GameTests
             sdl = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "runtimes", rid, "native", "libSDL2-2.0.so.0"));
             padInstance = AttachPad();
             Frame();
+            FirstScreen = Top;
         }
 
         /// <summary>
