@@ -29,6 +29,7 @@ namespace PRIRATIX
                 foreach(ClubStats cs in pool.GetStandings())
                 {
                     cs.Reset();
+                    cs.Club.Players.ForEach(p => p.SeasonStats = new PlayerStats());
                 }
             }
 
@@ -102,6 +103,7 @@ namespace PRIRATIX
 
         public static void Init()
         {
+            Round = HumanGames = 0;
             string[] poolRepresentative = { "Toronto", "Buffalo", "Rochester", "Boston", "Philadelphia" };
             string[] poolRepresentative2 = { "Calgary", "Minnesota", "Washington", "Colorado", "Edmonton" };
 
