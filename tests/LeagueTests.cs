@@ -23,8 +23,6 @@ namespace GameTests
         {
             ClubManager.LoadDefaultClubs();
             League.Init();
-            League.Round = 0;
-            League.HumanGames = 0;
         }
 
         public void Dispose()
@@ -420,6 +418,124 @@ namespace GameTests
             Await<MainMenu>();
             OpenCareers();
             Assert.Equal("Toronto Lacrosse 1 games", Slots()[0]);
+        }
+        /// <summary>
+        /// Wins the human club's games until done, as reported matches, and lets the hub save.
+        /// </summary>
+        void PlayUntil(Func<bool> done)
+        {
+            while (!done())
+            {
+                LeagueRuleTests.PlayHumanGame(true);
+            }
+            SaveGame.NeedSaving = true;
+            AwaitHub();
+        }
+
+        string[] Column(GridMenuItem grid, int column)
+        {
+            return grid.Cells.Skip(1).Select(row => row[column].Contents).ToArray();
+        }
+
+        [Fact]
+        public void StandingsShowEastAndWestInOrderAndStatsLeadersRankGoalsAssistsAndPointsByScope()
+        {
+            NewCareer();
+            PlayUntil(() => League.HumanGames == 3);
+            Pick("OnStandings");
+            Await<LeagueStandingsMenu>();
+            for (int pool = 0; pool < 2; pool++)
+            {
+                GridMenuItem grid = (GridMenuItem)Top.GetItemByID(pool + 1);
+                List<ClubStats> standings = League.Pools[pool].GetStandings();
+                Assert.Equal(pool == 0 ? "East" : "West", grid.Cells[0][0].Contents);
+                Assert.Equal(standings.Select(cs => cs.Club.Name + " " + cs.Wins + " " + cs.Losses), grid.Cells.Skip(1).Select(row => row[0].Contents + " " + row[1].Contents + " " + row[2].Contents));
+            }
+            int human = League.Pools[0].GetStandings().FindIndex(cs => cs.Club.IsHumanControlled) + 1;
+            Assert.Equal(Color.DarkRed, ((GridMenuItem)Top.GetItemByID(1)).Cells[human][0].BackColor);
+            Assert.NotEqual(Color.DarkRed, ((GridMenuItem)Top.GetItemByID(1)).Cells[human % 5 + 1][0].BackColor);
+            game.Press(Buttons.B);
+            AwaitHub();
+
+            Pick("OnStats");
+            Await<LeagueStatsMenu>();
+            GridMenuItem leaders = (GridMenuItem)Top.GetItemByID(5);
+            IEnumerable<ClubPlayer> players = ClubManager.Clubs.SelectMany(c => c.Players);
+            Func<ClubPlayer, int>[] categories = { p => p.SeasonStats.Goals, p => p.SeasonStats.Assists, p => p.SeasonStats.Points };
+            for (int category = 0; category < 3; category++)
+            {
+                Assert.Equal(players.Select(categories[category]).OrderByDescending(n => n).Take(10).Select(n => n.ToString()), Column(leaders, category + 2));
+                game.Press(Buttons.DPadRight);
+            }
+            game.Press(Buttons.DPadDown);
+            for (int pool = 0; pool < 2; pool++)
+            {
+                game.Press(Buttons.DPadRight);
+                HashSet<string> clubs = League.Pools[pool].GetStandingsAsClubList().Select(c => c.ShortName).ToHashSet();
+                Assert.All(Column(leaders, 1), team => Assert.Contains(team, clubs));
+                Assert.Equal(League.Pools[pool].GetStandingsAsClubList().SelectMany(c => c.Players).Select(p => p.SeasonStats.Goals).OrderByDescending(n => n).Take(10).Select(n => n.ToString()), Column(leaders, 2));
+            }
+            game.Press(Buttons.B);
+            AwaitHub();
+        }
+
+        string[] Bracket()
+        {
+            int first = Top.MenuObjects.IndexOf(Top.GetItemByID(1));
+            return Top.MenuObjects.Skip(first).Take(15).Select((o, i) => ((DoubleLabel)o).CaptionLeft + (i < 14 ? " " + ((DoubleLabel)o).CaptionRight : "")).ToArray();
+        }
+
+        [Fact]
+        public void ThePlayoffBracketFillsRoundByRoundThenTheSeasonEndsAndANewOneBegins()
+        {
+            NewCareer();
+            Pick("OnPlayoffs");
+            Await<PlayoffMenu>();
+            Assert.Equal(Enumerable.Repeat(" -", 14).Append(""), Bracket());
+            game.Press(Buttons.B);
+            AwaitHub();
+
+            PlayUntil(() => League.Round > 0);
+            Pick("OnPlayoffs");
+            Await<PlayoffMenu>();
+            List<Match> playoffs = League.Sched.AllMatches;
+            Assert.Equal(playoffs.Take(4).SelectMany(m => new[] { m.HomeTeam, m.VisitorTeam }).Select(c => c.Name.Split(' ')[0] + " -").Concat(Enumerable.Repeat(" -", 6)).Append(""), Bracket());
+            game.Press(Buttons.B);
+            AwaitHub();
+            Assert.Equal("Playoffs Round 1", Caption(2));
+
+            PlayUntil(() => League.SeasonOver);
+            Pick("OnPlayoffs");
+            Await<PlayoffMenu>();
+            Assert.Equal("Toronto " + playoffs[6].HomeScore, Bracket()[12]);
+            Assert.Equal("Toronto Lacrosse", Bracket()[14]);
+            game.Press(Buttons.B);
+            AwaitHub();
+            Assert.Equal(new[] { "End of Season", "Regular Season: 9-0", "" }, new[] { Caption(2), Caption(3), Caption(4) });
+
+            // A new career started now begins at the regular season of its own.
+            Pick("OnBack");
+            Await<MainMenu>();
+            OpenCareers();
+            game.Press(Buttons.DPadDown);
+            game.Press(Buttons.A);
+            Await<PickTeamsMenu>();
+            game.Press(Buttons.A);
+            AwaitHub();
+            Assert.Equal(new[] { "Regular Season", "Record: 0-0" }, new[] { Caption(2), Caption(3) });
+            Pick("OnBack");
+            Await<MainMenu>();
+
+            OpenCareers();
+            game.Press(Buttons.A);
+            AwaitHub();
+            Assert.Equal("End of Season", Caption(2));
+            Pick("OnStartGame");
+            AwaitHub();
+            Assert.Equal(new[] { "Regular Season", "Record: 0-0" }, new[] { Caption(2), Caption(3) });
+            Assert.Same(League.RegularSeasonSchedule, League.Sched);
+            Assert.True(League.Sched.AllMatches.All(m => !m.IsCompleted()));
+            Assert.True(ClubManager.Clubs.SelectMany(c => c.Players).All(p => p.SeasonStats.Points == 0));
         }
     }
 }
