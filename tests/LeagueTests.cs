@@ -537,5 +537,85 @@ namespace GameTests
             Assert.True(League.Sched.AllMatches.All(m => !m.IsCompleted()));
             Assert.True(ClubManager.Clubs.SelectMany(c => c.Players).All(p => p.SeasonStats.Points == 0));
         }
+        /// <summary>
+        /// Types a line on the keyboard stand-in (standard input) for the button bound to callback.
+        /// </summary>
+        void Type(string callback, string text)
+        {
+            TextReader stdin = Console.In;
+            Console.SetIn(new StringReader(text + "\n"));
+            Pick(callback);
+            Console.SetIn(stdin);
+        }
+
+        /// <summary>
+        /// Reads the career back from its slot file, over a league set back to the default clubs.
+        /// </summary>
+        Club ReloadHumanClub()
+        {
+            ClubManager.LoadDefaultClubs();
+            League.Init();
+            SaveGame.LoadCurrentGame();
+            return League.GetHumanClub();
+        }
+
+        [Fact]
+        public void EditTeamCyclesTheClubsAndSavesNewColoursAndANameTypedOnTheKeyboardWithTheCareer()
+        {
+            NewCareer();
+            Pick("OnEdit");
+            Await<EditTeamMenu>();
+            Assert.Equal("Toronto Lacrosse", Caption(2));
+            game.Press(Buttons.RightShoulder);
+            Assert.Equal("Buffalo Lacrosse", Caption(2));
+            game.Press(Buttons.LeftTrigger);
+            Assert.Equal("Toronto Lacrosse", Caption(2));
+
+            Color before = League.GetHumanClub().HomeColor1;
+            game.Press(Buttons.DPadRight);
+            Color picked = ((ColorSelector)Top.GetItemByID(3)).SelectedColor;
+            Assert.NotEqual(before, picked);
+            Type("OnChangeName", "Toronto Thunder");
+            Assert.Equal("Toronto Thunder", Caption(2));
+            game.Press(Buttons.B);
+            AwaitHub();
+
+            Club club = ReloadHumanClub();
+            Assert.Equal(new object[] { "Toronto Thunder", picked }, new object[] { club.Name, club.HomeColor1 });
+        }
+
+        [Fact]
+        public void EditRosterChangesAPlayersNameNumberSkillAndSkinStepsToTheNextPlayerAndSavesWithTheCareer()
+        {
+            NewCareer();
+            Pick("OnEdit");
+            Await<EditTeamMenu>();
+            Pick("OnEditRoster");
+            Await<EditRosterMenu>();
+            ClubPlayer player = League.GetHumanClub().Players[0];
+            int count = League.GetHumanClub().Players.Count, number = player.Number, speed = (int)player.Skill[0];
+            bool dark = player.IsDarkSkinned;
+            Assert.Equal(new[] { "Player 1 of " + count, player.FullName }, new[] { Caption(4), Caption(2) });
+
+            Type("OnChangeName", "Sam");
+            game.Press(Buttons.DPadDown);
+            game.Press(Buttons.DPadDown);
+            game.Press(Buttons.DPadLeft);
+            game.Press(Buttons.DPadDown);
+            game.Press(Buttons.DPadLeft);
+            Pick("OnChangeColor");
+            Assert.Equal(new object[] { "Sam", number - 1, speed - 1, !dark }, new object[] { player.FirstName, player.Number, (int)player.Skill[0], player.IsDarkSkinned });
+            Assert.Equal("Overall Rating: " + (int)player.GetAverageSkill(), Caption(5));
+
+            game.Press(Buttons.RightTrigger);
+            Assert.Equal(new[] { "Player 2 of " + count, League.GetHumanClub().Players[1].FullName }, new[] { Caption(4), Caption(2) });
+            game.Press(Buttons.B);
+            Await<EditTeamMenu>();
+            game.Press(Buttons.B);
+            AwaitHub();
+
+            ClubPlayer saved = ReloadHumanClub().Players[0];
+            Assert.Equal(new object[] { "Sam " + player.LastName, number - 1, speed - 1, !dark }, new object[] { saved.FullName, saved.Number, (int)saved.Skill[0], saved.IsDarkSkinned });
+        }
     }
 }
