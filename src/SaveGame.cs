@@ -122,6 +122,7 @@ namespace PRIRATIX
             catch (Exception ex)
             {
                 PRIRATIX.Debug.ErrorHandler.Log(ex.Message);
+                Filer.BinaryReader?.Close();
                 SaveSlots = new SaveSlot[NUM_SAVE_SLOTS];
                 for (int i = 0; i < NUM_SAVE_SLOTS; i++)
                 {
