@@ -307,11 +307,15 @@ namespace GameTests
         }
 
         /// <summary>
-        /// Starts a new career on the selected slot with the first club, up to the saved hub.
+        /// Starts a new career on the slot with the first club, up to the saved hub.
         /// </summary>
-        void NewCareer()
+        void NewCareer(int slot = 0)
         {
             OpenCareers();
+            for (int i = 0; i < slot; i++)
+            {
+                game.Press(Buttons.DPadDown);
+            }
             game.Press(Buttons.A);
             Await<PickTeamsMenu>();
             game.Press(Buttons.A);
@@ -516,12 +520,7 @@ namespace GameTests
             // A new career started now begins at the regular season of its own.
             Pick("OnBack");
             Await<MainMenu>();
-            OpenCareers();
-            game.Press(Buttons.DPadDown);
-            game.Press(Buttons.A);
-            Await<PickTeamsMenu>();
-            game.Press(Buttons.A);
-            AwaitHub();
+            NewCareer(1);
             Assert.Equal(new[] { "Regular Season", "Record: 0-0" }, new[] { Caption(2), Caption(3) });
             Pick("OnBack");
             Await<MainMenu>();
@@ -616,6 +615,24 @@ namespace GameTests
 
             ClubPlayer saved = ReloadHumanClub().Players[0];
             Assert.Equal(new object[] { "Sam " + player.LastName, number - 1, speed - 1, !dark }, new object[] { saved.FullName, saved.Number, (int)saved.Skill[0], saved.IsDarkSkinned });
+        }
+        [Fact]
+        public void ACorruptSaveSlotFileListsSixEmptySlotsAndANewCareerSavesOverIt()
+        {
+            NewCareer();
+            Pick("OnBack");
+            Await<MainMenu>();
+            File.WriteAllBytes(Directory.GetFiles(Saves, "SaveSlots.txt", SearchOption.AllDirectories).Single(), new byte[] { 1, 2, 3 });
+            OpenCareers();
+            Assert.Equal(Enumerable.Repeat("-EMPTY- ---", 6), Slots());
+            game.Press(Buttons.B);
+            Await<MainMenu>();
+
+            NewCareer(1);
+            Pick("OnBack");
+            Await<MainMenu>();
+            OpenCareers();
+            Assert.Equal(new[] { "-EMPTY- ---", "Toronto Lacrosse 0 games" }, Slots().Take(2));
         }
     }
 }
