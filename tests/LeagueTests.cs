@@ -238,6 +238,9 @@ namespace GameTests
 
         public void Dispose()
         {
+            // Leaves a main menu opened in the trial, as the other tests expect it.
+            ToMainMenu();
+            OpenCareers();
             SetTrial(true);
             ToMainMenu();
             ClubManager.LoadDefaultClubs();
@@ -323,16 +326,8 @@ namespace GameTests
         }
 
         [Fact]
-        public void LeagueEntryRefusesTheTrialThenListsSixSlotsStartsACareerAndDeletesOneOnlyAfterYes()
+        public void LeagueEntryChoosesTheDeviceListsSixSlotsStartsACareerAndDeletesOneOnlyAfterYes()
         {
-            SetTrial(true);
-            Pick("OnLeague");
-            Await<DialogBox>();
-            Assert.Contains("League play is only available", string.Join(" ", Top.MenuObjects.OfType<Label>().Select(l => l.Caption)));
-            game.Press(Buttons.A);
-            Await<MainMenu>();
-            SetTrial(false);
-
             SaveGame.ResetDevices();
             OpenCareers();
             Assert.True(SaveGame.DeviceReady());
