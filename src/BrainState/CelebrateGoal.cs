@@ -51,8 +51,8 @@ namespace PRIRATIX.BrainState {
         }
 
         public override void Update() {
-            if(Ball.GoalScorer != null && Ball.GoalScorer.MyTeam != MyTeam ||
-              Client.IsGoalie) {
+            if(Ball.GoalScorer != null && (Ball.GoalScorer.MyTeam != MyTeam ||
+              Client.IsGoalie)) {
                 Vector3 toScorer = Position - Ball.GoalScorer.Position;
                 toScorer -= Ball.GoalScorer.Matrix.Forward * 2;
                 if(toScorer.LengthSquared() < 16) {
