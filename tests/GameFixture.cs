@@ -105,6 +105,16 @@ namespace GameTests
             SetAxis(joystick, 1, (int)(-y * 32767));
         }
 
+        /// <summary>
+        /// Tilts the right stick (x right, y up, each -1..1).
+        /// </summary>
+        public void RightStick(float x, float y)
+        {
+            IntPtr joystick = ((delegate* unmanaged<int, IntPtr>)Sdl("SDL_JoystickFromInstanceID"))(padInstance);
+            SetAxis(joystick, 2, (int)(x * 32767));
+            SetAxis(joystick, 3, (int)(-y * 32767));
+        }
+
         void SetAxis(IntPtr joystick, int axis, int value)
         {
             ((delegate* unmanaged<IntPtr, int, short, int>)Sdl("SDL_JoystickSetVirtualAxis"))(joystick, axis, (short)value);
