@@ -151,7 +151,6 @@ namespace PRIRATIX
                         }
 
                         currentClub.AddPlayer(addPlayer);
-                        currentClub.CalculateOverallRating();
                     }
                 }
 
@@ -160,6 +159,11 @@ namespace PRIRATIX
                 {
                     currentClub.AddGoalieToLines();
                 }
+            }
+
+            foreach (Club club in Clubs)
+            {
+                club.CalculateOverallRating();
             }
         }
 
