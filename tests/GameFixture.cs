@@ -115,6 +115,14 @@ namespace GameTests
             SetAxis(joystick, 3, (int)(-y * 32767));
         }
 
+        /// <summary>
+        /// Sets the marketplace stand-in to paid (false) or back to the trial; only tests do this.
+        /// </summary>
+        public static void SetTrial(bool trial)
+        {
+            typeof(Microsoft.Xna.Framework.GamerServices.Guide).GetField("isTrialMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, trial);
+        }
+
         void SetAxis(IntPtr joystick, int axis, int value)
         {
             ((delegate* unmanaged<IntPtr, int, short, int>)Sdl("SDL_JoystickSetVirtualAxis"))(joystick, axis, (short)value);

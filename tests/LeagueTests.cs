@@ -232,7 +232,7 @@ namespace GameTests
             {
                 Directory.Delete(Saves, true);
             }
-            SetTrial(false);
+            GameFixture.SetTrial(false);
             ToMainMenu();
         }
 
@@ -241,14 +241,9 @@ namespace GameTests
             // Leaves a main menu opened in the trial, as the other tests expect it.
             ToMainMenu();
             OpenCareers();
-            SetTrial(true);
+            GameFixture.SetTrial(true);
             ToMainMenu();
             ClubManager.LoadDefaultClubs();
-        }
-
-        static void SetTrial(bool trial)
-        {
-            typeof(Guide).GetField("isTrialMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, trial);
         }
 
         Menu Top
