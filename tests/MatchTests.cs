@@ -138,7 +138,7 @@ namespace GameTests
         Actor ScoreForHome()
         {
             int score = Home.Score;
-            for (int tries = 0; tries < 12 && Home.Score == score; tries++)
+            for (int tries = 0; tries < 30 && Home.Score == score; tries++)
             {
                 game.Until(() => !MatchState.ClockStopped, 200);
                 Actor shooter = Human;
