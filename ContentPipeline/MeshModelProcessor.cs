@@ -10,6 +10,7 @@ namespace ContentPipeline
     /// Builds a plain placeholder model (ball, debug shapes, stadium) from a .mesh file. Lines:
     ///   effect file.fx                      every mesh gets its own material of this effect,
     ///                                       compiled by PlaceholderEffectProcessor (else BasicEffect)
+    ///   texture file.png / color r g b      the effect's Texture and Color of the meshes after it
     ///   box mesh x0 y0 z0 x1 y1 z1          an axis-aligned box
     ///   sphere mesh x y z r                 a sphere
     ///   crowd name x y z [dx dy dz n]       a crowd billboard position (n of them, stepping by d);
@@ -21,15 +22,29 @@ namespace ContentPipeline
     {
         public override ModelContent Process(TextSource input, ContentProcessorContext context)
         {
-            string effect = null;
+            string effect = null, texture = null;
+            Vector3? color = null;
             List<Matrix> crowd = new List<Matrix>();
             List<string> crowdNames = new List<string>();
-            MeshSet meshes = new MeshSet(false, name => Material(effect));
+            Dictionary<string, MaterialContent> materials = new Dictionary<string, MaterialContent>();
+            MeshSet meshes = new MeshSet(false, name => materials[name]);
             foreach (string[] w in input.Lines)
             {
+                if ((w[0] == "box" || w[0] == "sphere") && !materials.ContainsKey(w[1]))
+                {
+                    materials.Add(w[1], Material(effect, texture, color));
+                }
                 if (w[0] == "effect")
                 {
                     effect = input.Resolve(w[1]);
+                }
+                else if (w[0] == "texture")
+                {
+                    texture = input.Resolve(w[1]);
+                }
+                else if (w[0] == "color")
+                {
+                    color = new Vector3(TextSource.F(w, 1), TextSource.F(w, 2), TextSource.F(w, 3));
                 }
                 else if (w[0] == "box")
                 {
@@ -63,12 +78,16 @@ namespace ContentPipeline
             return model;
         }
 
-        static MaterialContent Material(string effect)
+        static MaterialContent Material(string effect, string texture, Vector3? color)
         {
             if (effect == null)
                 return new BasicMaterialContent();
             EffectMaterialContent material = new EffectMaterialContent();
             material.Effect = new ExternalReference<EffectContent>(effect);
+            if (texture != null)
+                material.Textures.Add("Texture", new ExternalReference<TextureContent>(texture));
+            if (color != null)
+                material.OpaqueData.Add("Color", color.Value);
             return material;
         }
     }

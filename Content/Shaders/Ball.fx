@@ -1,4 +1,4 @@
-// Placeholder: ball effect. Blank shading; parameters as the code uses them.
+// Placeholder: ball effect. Unlit, GLSL below; parameters as the code uses them.
 float4x4 mViewProjection;
 float4x4 mView;
 float4x4 mWorld;
@@ -32,3 +32,24 @@ technique Ball
         PixelShader = compile ps_2_0 PS();
     }
 }
+
+/*glsl VS
+uniform vec4 mViewProjection[4];
+uniform vec4 mWorld[4];
+attribute vec4 POSITION0;
+attribute vec4 TEXCOORD0;
+varying vec2 texCoord;
+void main()
+{
+	gl_Position = Fixup(MUL(MUL(POSITION0, mWorld, 0), mViewProjection, 0));
+	texCoord = TEXCOORD0.xy;
+}
+*/
+/*glsl PS
+uniform sampler2D TextureSampler;
+varying vec2 texCoord;
+void main()
+{
+	gl_FragColor = texture2D(TextureSampler, texCoord);
+}
+*/

@@ -1,4 +1,4 @@
-// Placeholder: crowd billboards (VertexPositionNormalTexture: centre, corner offset, atlas uv). Blank shading;
+// Placeholder: crowd billboards (VertexPositionNormalTexture: centre, corner offset, atlas uv). Unlit, GLSL below;
 // parameters as the code uses them.
 float4x4 mViewProjection;
 float4x4 mView;
@@ -37,3 +37,33 @@ technique Billboards
         PixelShader = compile ps_2_0 PS();
     }
 }
+
+/*glsl VS
+uniform vec4 mViewProjection[4];
+uniform vec4 mView[4];
+uniform vec4 ShirtColor[55];
+uniform vec4 PantColor[55];
+attribute vec4 POSITION0;
+attribute vec4 NORMAL0;
+attribute vec4 TEXCOORD0;
+varying vec2 texCoord;
+varying vec3 color;
+void main()
+{
+	vec3 right = mView[0].xyz;
+	gl_Position = Fixup(MUL(POSITION0 + vec4(right * NORMAL0.x + vec3(0.0, NORMAL0.y, 0.0), 0.0), mViewProjection, 0));
+	texCoord = TEXCOORD0.xy;
+	int i = int(NORMAL0.z * 54.0);
+	color = ShirtColor[i].rgb + PantColor[i].rgb;
+}
+*/
+
+/*glsl PS
+uniform sampler2D TextureSampler;
+varying vec2 texCoord;
+varying vec3 color;
+void main()
+{
+	gl_FragColor = texture2D(TextureSampler, texCoord) * vec4(color, 1.0);
+}
+*/

@@ -1,4 +1,4 @@
-// Placeholder: skinned player/goalie effect (opaque meshes). Blank shading; parameters as the code uses them.
+// Placeholder: skinned player/goalie effect (opaque meshes). Unlit, GLSL below; parameters as the code uses them.
 float4x4 mViewProjection;
 float4x4 mView;
 float4x4 offset;
@@ -26,7 +26,7 @@ struct VSOutput
 VSOutput VS(VSInput input)
 {
     VSOutput output;
-    float4x4 skin = Bones[input.BoneIndices.x] * input.BoneWeights.x;
+    float4x4 skin = Bones[input.BoneIndices.x] * input.BoneWeights.x + Bones[input.BoneIndices.y] * input.BoneWeights.y + Bones[input.BoneIndices.z] * input.BoneWeights.z + Bones[input.BoneIndices.w] * input.BoneWeights.w;
     output.Position = mul(mul(mul(input.Position, offset), skin), mViewProjection);
     output.TexCoord = input.TexCoord;
     return output;
@@ -45,3 +45,31 @@ technique SkinnedModel
         PixelShader = compile ps_2_0 PS();
     }
 }
+
+/*glsl VS
+uniform vec4 mViewProjection[4];
+uniform vec4 offset[4];
+uniform vec4 Bones[112];
+attribute vec4 POSITION0;
+attribute vec4 TEXCOORD0;
+attribute vec4 BLENDINDICES0;
+attribute vec4 BLENDWEIGHT0;
+varying vec2 texCoord;
+void main()
+{
+	vec4 p = MUL(POSITION0, offset, 0);
+	ivec4 b = ivec4(BLENDINDICES0) * 4;
+	p = MUL(p, Bones, b.x) * BLENDWEIGHT0.x + MUL(p, Bones, b.y) * BLENDWEIGHT0.y
+		+ MUL(p, Bones, b.z) * BLENDWEIGHT0.z + MUL(p, Bones, b.w) * BLENDWEIGHT0.w;
+	gl_Position = Fixup(MUL(p, mViewProjection, 0));
+	texCoord = TEXCOORD0.xy;
+}
+*/
+/*glsl PS
+uniform sampler2D TextureSampler;
+varying vec2 texCoord;
+void main()
+{
+	gl_FragColor = texture2D(TextureSampler, texCoord);
+}
+*/

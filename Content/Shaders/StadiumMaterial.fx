@@ -1,6 +1,6 @@
 // Placeholder: the stadium's material effect (every stadium mesh part). ModelMesh.Draw sets no matrices, so the
 // effect takes its camera from the effect pool (mViewProjection, mView); geometry is in world space.
-// Blank shading; parameters as the code uses them.
+// Unlit, GLSL below; parameters as the code uses them.
 float4x4 mViewProjection;
 float4x4 mView;
 float3 Color;
@@ -36,3 +36,25 @@ technique StadiumMaterial
         PixelShader = compile ps_2_0 PS();
     }
 }
+
+/*glsl VS
+uniform vec4 mViewProjection[4];
+attribute vec4 POSITION0;
+attribute vec4 TEXCOORD0;
+varying vec2 texCoord;
+void main()
+{
+	gl_Position = Fixup(MUL(POSITION0, mViewProjection, 0));
+	texCoord = TEXCOORD0.xy;
+}
+*/
+
+/*glsl PS
+uniform sampler2D TextureSampler;
+uniform vec4 Color;
+varying vec2 texCoord;
+void main()
+{
+	gl_FragColor = texture2D(TextureSampler, texCoord) * vec4(Color.rgb, 1.0);
+}
+*/

@@ -1,5 +1,5 @@
 // Placeholder: ball trail ribbon (VertexPositionColor triangle strip, world space). The code selects the technique
-// "RibbonShader" by name. Blank shading; parameters as the code uses them.
+// "RibbonShader" by name. Unlit, GLSL below; parameters as the code uses them.
 float4x4 mViewProjection;
 float4x4 mView;
 texture Texture;
@@ -32,3 +32,24 @@ technique RibbonShader
         PixelShader = compile ps_2_0 PS();
     }
 }
+
+/*glsl VS
+uniform vec4 mViewProjection[4];
+attribute vec4 POSITION0;
+attribute vec4 COLOR0;
+varying vec4 color;
+void main()
+{
+	gl_Position = Fixup(MUL(POSITION0, mViewProjection, 0));
+	color = COLOR0;
+}
+*/
+
+/*glsl PS
+uniform sampler2D TextureSampler;
+varying vec4 color;
+void main()
+{
+	gl_FragColor = texture2D(TextureSampler, color.xy) * color.a;
+}
+*/

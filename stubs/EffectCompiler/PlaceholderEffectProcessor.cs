@@ -1,7 +1,14 @@
 // Stand-in for MonoGame's EffectProcessor (the fxc/mgfxc shader compiler, which MonoGame runs only under Wine with a
 // Windows DLL). It reads the top-level declarations of an .fx file (parameters, techniques, passes) and writes a
-// MonoGame OpenGL effect (MGFX version 11, as MonoGame 3.8.6's Effect reads it) that exposes exactly those, with
-// blank GLSL shaders. Parameters are not bound to any shader uniform.
+// MonoGame OpenGL effect (MGFX version 11, as MonoGame 3.8.6's Effect reads it) that exposes exactly those. It
+// translates no HLSL: each entry point's GLSL is written by hand in the .fx, in a comment `/*glsl Entry ... */`, and
+// taken as it is; an entry point without one gets a blank shader. In that GLSL:
+//   - `uniform vec4 Name[n];` reads the numeric parameter Name (one constant buffer each, as MonoGame uploads it:
+//     a register per vector or array element, a 4x4 matrix as its four columns, so `dot(v, M[i])` is column i);
+//   - `uniform sampler2D Name;` reads the texture parameter Name, or the texture a `sampler_state` Name names;
+//   - `attribute vec4 POSITION0;` and the like are vertex elements, by usage and index;
+//   - a vertex shader may use MUL and ends with `gl_Position = Fixup(...)`, both of which the stand-in prepends
+//     (Fixup applies MonoGame's posFixup, flipped in render targets, and maps Direct3D's depth range to OpenGL's).
 
 using System;
 using System.Collections.Generic;
@@ -22,19 +29,30 @@ namespace EffectCompiler
         const byte TypeBool = 1, TypeInt32 = 2, TypeSingle = 3, TypeTexture1D = 6, TypeTexture2D = 7,
             TypeTexture3D = 8, TypeTextureCube = 9;
 
-        // The vertex shader collapses every vertex to one point, so 3-D draws leave no pixels. The pixel shader outputs
-        // the colour varying; its varying names match MonoGame's SpriteEffect vertex shader, so a pixel-shader-only pass
-        // (a SpriteBatch effect) links with SpriteBatch's vertex shader and draws sprites in their tint colour.
+        // For entry points without GLSL. The vertex shader collapses every vertex to one point, so 3-D draws leave no
+        // pixels. The pixel shader outputs the colour varying; its varying names match MonoGame's SpriteEffect vertex
+        // shader, so a pixel-shader-only pass (a SpriteBatch effect) links with SpriteBatch's vertex shader.
         const string VertexShaderCode =
             "#ifdef GL_ES\nprecision highp float;\n#endif\n" +
-            "attribute vec4 vs_v0;\nvarying vec4 vFrontColor;\nvarying vec4 vTexCoord0;\n" +
-            "void main()\n{\n\tgl_Position = vec4(0.0, 0.0, 0.0, 1.0) + vs_v0 * 0.0;\n" +
+            "attribute vec4 POSITION0;\nvarying vec4 vFrontColor;\nvarying vec4 vTexCoord0;\n" +
+            "void main()\n{\n\tgl_Position = vec4(0.0, 0.0, 0.0, 1.0) + POSITION0 * 0.0;\n" +
             "\tvFrontColor = vec4(1.0);\n\tvTexCoord0 = vec4(0.0);\n}\n";
 
         const string PixelShaderCode =
             "#ifdef GL_ES\nprecision mediump float;\n#endif\n" +
             "varying vec4 vFrontColor;\n" +
             "void main()\n{\n\tgl_FragColor = vFrontColor;\n}\n";
+
+        // Prepended to each hand-written vertex shader: MUL(v, M, i) is the row vector v times the matrix whose columns
+        // stand at M[i..i+3]; Fixup does what MonoGame's own vertex shaders do last.
+        const string VertexPrelude =
+            "#define MUL(v, m, i) vec4(dot(v, m[i]), dot(v, m[i + 1]), dot(v, m[i + 2]), dot(v, m[i + 3]))\n" +
+            "uniform vec4 posFixup;\n" +
+            "vec4 Fixup(vec4 p)\n{\n\tp.y = p.y * posFixup.y;\n\tp.xy += posFixup.zw * p.ww;\n" +
+            "\tp.z = p.z * 2.0 - p.w;\n\treturn p;\n}\n";
+
+        static readonly string[] Usages = { "POSITION", "COLOR", "TEXCOORD", "NORMAL", "BINORMAL", "TANGENT",
+            "BLENDINDICES", "BLENDWEIGHT" };
 
         class Parameter
         {
@@ -80,8 +98,19 @@ namespace EffectCompiler
                 throw new InvalidContentException("The effect declares no technique.", input.Identity);
             }
 
+            Dictionary<string, string> glsl = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(input.EffectCode, @"/\*glsl\s+(\w+)\s*\n(.*?)\*/", RegexOptions.Singleline))
+            {
+                glsl[m.Groups[1].Value] = m.Groups[2].Value;
+            }
+            Dictionary<string, string> samplerTextures = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(code, @"\bsampler\w*\s+(\w+)\s*=\s*sampler_state\s*\{[^}]*\bTexture\s*=\s*<\s*(\w+)\s*>"))
+            {
+                samplerTextures[m.Groups[1].Value] = m.Groups[2].Value;
+            }
+
             string source = input.Identity != null ? Path.GetFileName(input.Identity.SourceFilename) : "";
-            return new CompiledEffectContent(Write(source, parameters, techniques));
+            return new CompiledEffectContent(Write(source, parameters, techniques, glsl, samplerTextures));
         }
 
         // Statements at brace depth 0; function bodies and struct bodies are dropped, initialisers are skipped.
@@ -220,7 +249,8 @@ namespace EffectCompiler
             return m.Success ? m.Groups[1].Value : null;
         }
 
-        static byte[] Write(string source, List<Parameter> parameters, List<Technique> techniques)
+        static byte[] Write(string source, List<Parameter> parameters, List<Technique> techniques,
+            Dictionary<string, string> glsl, Dictionary<string, string> samplerTextures)
         {
             // Shaders, one per distinct entry point and stage.
             List<string> shaderKeys = new List<string>();
@@ -239,33 +269,103 @@ namespace EffectCompiler
                 }
             }
 
+            // One constant buffer per numeric parameter that some GLSL declares as a uniform.
+            List<Parameter> buffers = new List<Parameter>();
+            foreach (string code in glsl.Values)
+            {
+                foreach (Match m in Regex.Matches(code, @"\buniform\s+vec4\s+(\w+)"))
+                {
+                    Parameter p = parameters.Find(x => x.Name == m.Groups[1].Value);
+                    if (p != null && !buffers.Contains(p))
+                    {
+                        buffers.Add(p);
+                    }
+                }
+            }
+
             MemoryStream body = new MemoryStream();
             BinaryWriter w = new BinaryWriter(body);
-            w.Write(0); // constant buffers
+            w.Write(buffers.Count);
+            foreach (Parameter p in buffers)
+            {
+                int registers = (p.Class == ClassMatrix ? p.Columns : p.Rows) * Math.Max(1, p.Elements);
+                w.Write(p.Name);
+                w.Write((short)(16 * registers));
+                w.Write(1);
+                w.Write(parameters.IndexOf(p));
+                w.Write((ushort)0);
+            }
 
             w.Write(shaderKeys.Count);
             foreach (string key in shaderKeys)
             {
                 bool vertex = key[0] == 'V';
-                byte[] glsl = Encoding.ASCII.GetBytes(vertex ? VertexShaderCode : PixelShaderCode);
+                string code;
+                if (!glsl.TryGetValue(key.Substring(1), out code))
+                {
+                    code = vertex ? VertexShaderCode : PixelShaderCode;
+                }
+                else if (vertex)
+                {
+                    code = VertexPrelude + code;
+                }
+                byte[] bytes = Encoding.ASCII.GetBytes(code);
                 w.Write(vertex);
                 w.Write(source);
                 w.Write(key.Substring(1));
-                w.Write(glsl.Length);
-                w.Write(glsl);
-                w.Write((byte)0); // samplers
-                w.Write((byte)0); // constant buffers
-                if (vertex)
+                w.Write(bytes.Length);
+                w.Write(bytes);
+
+                // Samplers: those that read a texture parameter, in texture slots from 0. A sampler the GLSL binds
+                // itself (`layout(binding = N)`, a `register(sN)` sampler reading what the game put in slot N) is left
+                // out, so that applying the effect leaves that slot as it is.
+                List<KeyValuePair<string, int>> samplers = new List<KeyValuePair<string, int>>();
+                foreach (Match m in Regex.Matches(code, @"^\s*uniform\s+sampler\w*\s+(\w+)", RegexOptions.Multiline))
                 {
-                    w.Write((byte)1); // attribute: POSITION0
-                    w.Write("vs_v0");
-                    w.Write((byte)0);
-                    w.Write((byte)0);
-                    w.Write((short)0);
+                    string texture;
+                    if (!samplerTextures.TryGetValue(m.Groups[1].Value, out texture))
+                    {
+                        texture = m.Groups[1].Value;
+                    }
+                    Parameter p = parameters.Find(x => x.Name == texture && x.Class == ClassObject);
+                    if (p != null)
+                    {
+                        samplers.Add(new KeyValuePair<string, int>(m.Groups[1].Value, parameters.IndexOf(p)));
+                    }
                 }
-                else
+                w.Write((byte)samplers.Count);
+                for (int s = 0; s < samplers.Count; s++)
                 {
-                    w.Write((byte)0);
+                    w.Write((byte)0); // Sampler2D
+                    w.Write((byte)s); // texture slot
+                    w.Write((byte)s); // sampler slot
+                    w.Write(false);   // no sampler state
+                    w.Write(samplers[s].Key);
+                    w.Write((byte)samplers[s].Value);
+                }
+
+                List<int> used = new List<int>();
+                for (int b = 0; b < buffers.Count; b++)
+                {
+                    if (Regex.IsMatch(code, @"\buniform\s+vec4\s+" + buffers[b].Name + @"\b"))
+                    {
+                        used.Add(b);
+                    }
+                }
+                w.Write((byte)used.Count);
+                foreach (int b in used)
+                {
+                    w.Write((byte)b);
+                }
+
+                MatchCollection attributes = Regex.Matches(code, @"\battribute\s+\w+\s+([A-Z]+)(\d+)");
+                w.Write((byte)attributes.Count);
+                foreach (Match m in attributes)
+                {
+                    w.Write(m.Groups[1].Value + m.Groups[2].Value);
+                    w.Write((byte)Array.IndexOf(Usages, m.Groups[1].Value));
+                    w.Write(byte.Parse(m.Groups[2].Value));
+                    w.Write((short)0);
                 }
             }
 
