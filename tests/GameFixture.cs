@@ -24,6 +24,7 @@ namespace GameTests
         readonly object platform;
         readonly MethodInfo pumpEvents;
         readonly PropertyInfo isActive;
+        readonly FieldInfo accumulatedTime;
         readonly IntPtr sdl;
         readonly int padInstance;
 
@@ -33,6 +34,7 @@ namespace GameTests
             platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
             pumpEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
             isActive = platform.GetType().BaseType.GetProperty("IsActive");
+            accumulatedTime = typeof(Microsoft.Xna.Framework.Game).GetField("_accumulatedElapsedTime", BindingFlags.NonPublic | BindingFlags.Instance);
 
             string rid = "linux-" + RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant();
             sdl = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "runtimes", rid, "native", "libSDL2-2.0.so.0"));
@@ -43,12 +45,17 @@ namespace GameTests
 
         /// <summary>
         /// Runs one frame of the game as its run loop does: SDL's events, then Update and Draw.
-        /// The window counts as focused, as it is for a player.
+        /// The window counts as focused, as it is for a player. A frame is always two fixed updates
+        /// of 1/60 s and a draw, as MonoGame runs the game when a draw takes 1/30 s (about what it
+        /// takes under Xvfb): its clock restarts owing two steps, so how busy the machine is does
+        /// not change how far the game moves in a frame.
         /// </summary>
         public void Frame()
         {
             pumpEvents.Invoke(platform, null);
             isActive.SetValue(platform, true);
+            Game.ResetElapsedTime();
+            accumulatedTime.SetValue(Game, Game.TargetElapsedTime * 2);
             Game.RunOneFrame();
         }
 
