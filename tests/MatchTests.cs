@@ -124,6 +124,20 @@ namespace GameTests
             Assert.False(Play.FaceOffMode);
         }
 
+        /// <summary>
+        /// Stands the other skaters in a row along the side boards, each side in its own half, and
+        /// lets a frame pass so their sticks follow: for a second or two none can reach the skater
+        /// to block his shot or check the ball off him, which the game leaves to chance, and the
+        /// visitors cannot score.
+        /// </summary>
+        void SkatersAsideBut(Actor skater)
+        {
+            int n = 0;
+            foreach (Actor other in ActorManager.AllActors.Where(a => a != skater && !a.IsGoalie))
+                other.Position = new Vector3(12, 0, (-9.6f + 2.4f * n++) * Home.Direction);
+            game.Frame();
+        }
+
         void Flick(float x, float y)
         {
             game.RightStick(x, y);
@@ -132,26 +146,23 @@ namespace GameTests
         }
 
         /// <summary>
-        /// Passes (in effect) from a home skater to pad One's, 11 m out from the visitors' goal,
-        /// who shoots, the goalie drawn aside, until one goes in.
+        /// Passes (in effect) from a home skater to pad One's, 4 m out from the visitors' goal,
+        /// who shoots, the goalie and skaters drawn aside: that close a shot has no spread, so it
+        /// goes in.
         /// </summary>
         Actor ScoreForHome()
         {
             int score = Home.Score;
-            for (int tries = 0; tries < 30 && Home.Score == score; tries++)
-            {
-                game.Until(() => !MatchState.ClockStopped, 200);
-                Actor shooter = Human;
-                shooter.Position = new Vector3(0, 0, 14 * Home.Direction);
-                Ball.Owner = Home.Players.First(a => a != shooter && !a.IsGoalie);
-                Ball.Owner = shooter;
-                game.Frames(3);
-                Play.VisitorTeam.Players[0].Position = new Vector3(5, 0, 23 * Home.Direction);
-                Flick(0, 1);
-                for (int i = 0; i < 40 && Home.Score == score; i++)
-                    game.Frame();
-            }
-            Assert.Equal(score + 1, Home.Score);
+            game.Until(() => !MatchState.ClockStopped, 200);
+            Actor shooter = Human;
+            shooter.Position = new Vector3(0, 0, 21 * Home.Direction);
+            SkatersAsideBut(shooter);
+            Ball.Owner = Home.Players.First(a => a != shooter && !a.IsGoalie);
+            Ball.Owner = shooter;
+            game.Frames(3);
+            Play.VisitorTeam.Players[0].Position = new Vector3(5, 0, 23 * Home.Direction);
+            Flick(0, 1);
+            game.Until(() => Home.Score == score + 1, 40);
             return Ball.GoalScorer;
         }
 
@@ -288,6 +299,7 @@ namespace GameTests
                 FaceoffLost();
                 Actor carrier = Human;
                 carrier.Position = new Vector3(-8, 0, 8 * Home.Direction);
+                SkatersAsideBut(carrier);
                 Ball.Owner = carrier;
                 game.Until(() => carrier.CNS.IsFreeToMove(), 60);
                 Vector3 start = carrier.Position;
@@ -306,12 +318,16 @@ namespace GameTests
                 // A long shot from centre, then a dive shot.
                 Actor shooter = Human;
                 shooter.Position = new Vector3(0, 0, 2 * Home.Direction);
+                SkatersAsideBut(shooter);
                 Ball.Owner = shooter;
                 game.Frames(3);
                 Flick(0, 1);
                 game.Until(() => Home.Shots == 1, 60);
+                // Whether it goes in is chance: the shooter has the ball back before it gets there.
+                Ball.Owner = shooter;
                 game.Until(() => shooter.CNS.IsFreeToMove() && !MatchState.ClockStopped, 300);
                 shooter = Human;
+                SkatersAsideBut(shooter);
                 Ball.Owner = shooter;
                 game.Frames(3);
                 game.Hold(Buttons.LeftTrigger, true);
@@ -328,6 +344,7 @@ namespace GameTests
                     // Each press waits out the pad's 500 ms button queue of the one before.
                     float after = MainGame.GameTimeStamp + 600;
                     game.Until(() => MainGame.GameTimeStamp > after && skater.CNS.IsFreeToMove() && !MatchState.ClockStopped, 200);
+                    SkatersAsideBut(skater);
                     Ball.Owner = Play.VisitorTeam.Players[3];
                     if (move.Item1 == Buttons.RightStick)
                         Flick(1, 0);
