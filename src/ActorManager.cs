@@ -311,6 +311,7 @@ namespace PRIRATIX
               
             }
             Graphics.GFXDevice.SetRenderTarget(null);
+            sb.Dispose();
         }
 
 

@@ -187,7 +187,9 @@ namespace PRIRATIX
                 else if (keyframe.Bone != GROUND_CONTROLLER_BONE)
                 {
                     boneTransforms[keyframe.Bone] = keyframe.Transform;
-                    boneTransforms[keyframe.Bone].Translation = skinningData.BindPose[keyframe.Bone].Translation * 0.01f;
+                    if (keyframe.Bone != (int)ActorPhysics.Bones.R_HAND
+                        && keyframe.Bone != (int)ActorPhysics.Bones.L_HAND)
+                        boneTransforms[keyframe.Bone].Translation = skinningData.BindPose[keyframe.Bone].Translation;
                 }
                 else
                 {

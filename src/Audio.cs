@@ -148,7 +148,7 @@ namespace PRIRATIX
                     if (s != null && (s.IsPlaying || s.IsPaused))
                     {
 
-                        if (s.Name == m_SoundNames[(int)snd])
+                        if ((int)snd < m_SoundNames.Length && s.Name == m_SoundNames[(int)snd])
                         {
                             s.Stop(AudioStopOptions.AsAuthored);
                         }
@@ -168,7 +168,7 @@ namespace PRIRATIX
                     if (s != null && (s.IsPlaying || s.IsPaused))
                     {
 
-                        if (s.Name != m_SoundNames[(int)snd])
+                        if ((int)snd >= m_SoundNames.Length || s.Name != m_SoundNames[(int)snd])
                         {
                             s.Stop(AudioStopOptions.Immediate);
                         }
@@ -260,6 +260,7 @@ namespace PRIRATIX
 
 
             Cue soundEffect = m_SoundEffect[(int)snd] as Cue;
+            PlayList.RemoveAll(cue => cue.IsStopped);
             soundEffect.Play();
 
             PlayList.Add(soundEffect);

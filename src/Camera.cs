@@ -44,6 +44,7 @@ namespace PRIRATIX {
         public Camera(Vector3 StartPos, Vector3 LookAt) {
             m_Position = StartPos;
             m_LookAt = LookAt;
+            m_Up = Vector3.Up;
             m_Near = 1.0f;
             m_Far = 500.0f;
             m_ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f),
@@ -59,6 +60,7 @@ namespace PRIRATIX {
         public Camera(Vector3 StartPos, Vector3 LookAt, float FOV, float AspectRatio) {
             m_Position = StartPos;
             m_LookAt = LookAt;
+            m_Up = Vector3.Up;
             m_ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(FOV), AspectRatio, 1.0f, 25000.0f);
             m_Near = 1.0f;
             m_Far = 25000.0f;

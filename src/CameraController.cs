@@ -48,14 +48,14 @@ namespace PRIRATIX
                 return;
             }
             Vector3 horizontalDif;
-            // The current distance is measured in the ground plane, while the goal distance uses
-            // the full 3D offset. Both are blended by interp, so distances of 20 and 10 at 0.95
-            // give 19.5.
+            // The current and goal distances are both measured in the ground plane and blended by
+            // interp, so distances of 20 and 10 at 0.95 give 19.5.
             horizontalDif = m_Camera.Position - lookAt;
             horizontalDif.Y = 0;
             float distances = horizontalDif.Length();
 
             horizontalDif = pos - lookAt;
+            horizontalDif.Y = 0;
             float finalDistance = horizontalDif.Length();
 
             float compDistance = finalDistance * (1 - interp) + distances * (interp);

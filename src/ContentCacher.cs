@@ -54,9 +54,11 @@ namespace PRIRATIX
         //Ex:Tuned camera settings only need to be written on exit, but can be read whenever
         public static object ParsedXML(Type type,string filename)
         {
-            if (!m_Map.ContainsKey(filename))
+            if (!m_Map.ContainsKey(filename) || !(m_Map[filename] is byte[]))
                 return null;
 
+            if (!m_XMLTypeMap.ContainsKey(type))
+                m_XMLTypeMap.Add(type, new XmlSerializer(type));
             XmlSerializer xSerializer = m_XMLTypeMap[type];
             MemoryStream reader = new MemoryStream((byte[])m_Map[filename]);
             return xSerializer.Deserialize(reader);

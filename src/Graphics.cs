@@ -156,11 +156,10 @@ namespace PRIRATIX
                     GFXDevice.SetVertexBuffer(part.VertexBuffer);
                     GFXDevice.Indices = part.IndexBuffer;
 
-                    effect.CurrentTechnique.Passes[0].Apply();
-
                     foreach (Matrix transform in transforms)
                     {
                         effect.Parameters["mWorld"].SetValue(transform);
+                        effect.CurrentTechnique.Passes[0].Apply();
 
                         GFXDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
                             part.VertexOffset, 0, part.NumVertices,
@@ -263,6 +262,7 @@ namespace PRIRATIX
             }
 
             batch.End();
+            batch.Dispose();
 
             GFXDevice.SetRenderTarget(null);
             m_TeamColors = colors;

@@ -41,6 +41,9 @@ namespace PRIRATIX
 
             XmlSerializer xSerializer = new XmlSerializer(typeof(PackInfo[]));
             PackInfo[] packedData = null;
+            using (Stream stream = TitleContainer.OpenStream(Path.Combine(RootDirectory, "Pack.xml")))
+                packedData = (PackInfo[])xSerializer.Deserialize(stream);
+            m_AllData = ContentCacher.ReadAllBytes(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, RootDirectory), "*.link")[0]);
 
             m_PackMap = new Dictionary<string, PackInfo>();
 

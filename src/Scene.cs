@@ -135,9 +135,9 @@ namespace PRIRATIX
         {
             BillboardManager.Update();
 
-            float speed = 0.82f;
             for (int i = 0; i < 2; i++)
             {
+                float speed = 0.82f;
                 if (targetDoorAngles[i] == 0)
                     speed = 0.95f;
                 doorAngles[i] = (doorAngles[i] * speed + targetDoorAngles[i] * (1 - speed));

@@ -171,7 +171,7 @@ namespace PRIRATIX
 
             pass.Apply();
 
-            Graphics.GFXDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, actualNumRibbons * 4);
+            Graphics.GFXDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, actualNumRibbons * 6 - 2);
         }
 
         // calculate the points that make up the ribbon
@@ -219,6 +219,7 @@ namespace PRIRATIX
             }
 
             m_InterpolatorTop.SetTangents();
+            m_InterpolatorBottom.SetTangents();
 
             float count = 0f;
 
@@ -249,7 +250,7 @@ namespace PRIRATIX
                     vertices[offset + 5].Position = m_InterpolatorBottom.GetPointOnCurve(count + 0.66f);
                     vertices[offset + 5].Color = new Color(bottomColor.R, bottomColor.G, bottomColor.B, alpha);
 
-                offset += 4;
+                offset += 6;
                 segmentCount++;
                 count++;
             }

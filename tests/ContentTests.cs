@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using PRIRATIX;
 using SkinnedModel;
 using Xunit;
@@ -75,6 +80,72 @@ namespace GameTests
             player.Update(0.3f);
             player.UpdateWorldTransforms(Matrix.Identity);
             return Vector3.Distance(start, player.GetWorldTransforms()[hand].Translation);
+        }
+
+        [Fact]
+        public void JumpingToATimeGivesThePosePlayingUpToItGives()
+        {
+            AnimationInstance played = new AnimationInstance(delegate { }, ActorManager.SkinningData);
+            AnimationInstance jumped = new AnimationInstance(delegate { }, ActorManager.SkinningData);
+            played.StartClip(Animations.Names.PASS_OVERHAND, false);
+            jumped.StartClip(Animations.Names.PASS_OVERHAND, false);
+            played.Update(0.3f);
+            jumped.SetTime(0.3f);
+            Assert.Equal(played.BoneTransforms, jumped.BoneTransforms);
+        }
+
+        [Fact]
+        public void ACameraLooksAtItsTargetAndItsControllerPutsItOnItsGoal()
+        {
+            Camera camera = new Camera(new Vector3(0, 5, 10), Vector3.Zero);
+            camera.Update();
+            Assert.Equal(Matrix.CreateLookAt(new Vector3(0, 5, 10), Vector3.Zero, Vector3.Up), camera.ViewMatrix);
+
+            // A static camera cuts straight to its goal, 4 up and 5.8 out on the ground.
+            camera.Controller = new StaticCamera(new Vector3(0, 1, 0), new Vector3(3, 4, 5), 45);
+            camera.Update();
+            Assert.True(Vector3.Distance(new Vector3(3, 4, 5), camera.Position) < 1e-3f, camera.Position.ToString());
+        }
+
+        [Fact]
+        public void APackedContentManagerLoadsItsAssetsFromThePackFile()
+        {
+            // A cached texture is no parsed XML, so loading XML by that name reads the file.
+            Assert.True(ContentCacher.Exists("GUI/button02"));
+            Assert.Null(ContentCacher.ParsedXML(typeof(CameraSettings), "GUI/button02"));
+
+            string folder = Path.Combine(AppContext.BaseDirectory, "CharacterContent");
+            byte[] xnb = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "GUI", "button02.xnb"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllBytes(Path.Combine(folder, "Pack.link"), new byte[7].Concat(xnb).ToArray());
+                File.WriteAllText(Path.Combine(folder, "Pack.xml"), "<ArrayOfPackInfo><PackInfo><Offset>7</Offset><Size>" + xnb.Length
+                    + "</Size><Name>button02.xnb</Name></PackInfo></ArrayOfPackInfo>");
+                Texture2D texture = new PackedContentManager().Load<Texture2D>("button02");
+                Assert.Equal(ContentCacher.GetTexture("GUI/button02").Width, texture.Width);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void SoundsStopByNameAndStoppedCuesAreLetGo()
+        {
+            List<Cue> playList = (List<Cue>)typeof(Audio).GetField("PlayList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            for (int i = 0; i < 50; i++)
+                Audio.Play(Audio.Sounds.Swish).Stop(AudioStopOptions.Immediate);
+            Assert.True(playList.Count < 50);
+
+            // Sounds past the named cues (the fight music) have no cue of their own.
+            Cue horn = Audio.Play(Audio.Sounds.Horn);
+            Audio.Stop(Audio.Sounds.FightMusic);
+            Assert.True(horn.IsPlaying);
+            Audio.StopAllExcept(Audio.Sounds.FightMusic);
+            Assert.False(horn.IsPlaying);
+            Audio.StartMusic(Audio.Sounds.MenuMusic);
         }
 
         [Fact]
