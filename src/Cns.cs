@@ -378,10 +378,10 @@ namespace PRIRATIX
 
             if (!IsFreeToMove()) return;
 
-            m_GrappleMeter = 0.0f;
             m_AnimationPlayer.Freeze();
             m_AnimationPlayer.BlendClip(Animations.Names.FIGHT_GRAPPLE_PUNCH_ATK, 0.100f);
             m_AnimationPlayer.SetTimeScalar(PRIRATIXMath.NormalizeFloat(m_GrappleMeter, 0.0f, 10.0f) * 2.0f + 0.8f);
+            m_GrappleMeter = 0.0f;
             Audio.Play(Audio.Sounds.Swish);
 
             if (Client.HPPercentage - Opponent.HPPercentage > 0.33f)
@@ -449,7 +449,11 @@ namespace PRIRATIX
             if (!Client.HasBall)
                 return;
 
-            if (!IsFreeToMove()) return;
+            if (!IsFreeToMove())
+            {
+                EventScheduler.ScheduleFunction(tryShotFunc, 16.0f);
+                return;
+            }
 
             DesiredFacingDirection = Client.OtherTeam.GoalPosition - MyPosition;
 
@@ -1342,7 +1346,7 @@ namespace PRIRATIX
                 }
                 else if (newSpeed > lastSpeed && IsFreeToMove() && !Client.IsGoalie)
                 {
-                    m_AnimationPlayer.BlendClip(Client.HasBall ? Animations.Names.RUN : Animations.Names.RUN, ONE_TIMER_TIMING, true);
+                    m_AnimationPlayer.BlendClip(Client.HasBall ? Animations.Names.CRADLE_RUN : Animations.Names.RUN, ONE_TIMER_TIMING, true);
                 }
             }
 

@@ -203,7 +203,7 @@ namespace PRIRATIX
             if (c1 <= 0f)
             {
                 result = S0;
-                return c1;
+                return b;
             }
 
             float c3 = Vector3.Dot(v, v);

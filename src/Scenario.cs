@@ -139,7 +139,7 @@ namespace PRIRATIX
             {
                 if (!player.IsGoalie)
                 {
-                    player.Position = new Vector3(positions[player.Role * 2 + 0] * ballTeam.Direction, 0, positions[player.Role * 2 + 1] * ballTeam.Direction);
+                    player.Position = new Vector3(positions[player.Role * 2 + 0] * player.MyTeam.Direction, 0, positions[player.Role * 2 + 1] * player.MyTeam.Direction);
                     player.Velocity = Vector3.Zero;
                     player.CNS.SnapVelTime = 0;
                     player.CNS.AnimationPlayer.LeftHandMode = false;

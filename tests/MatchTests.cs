@@ -336,6 +336,17 @@ namespace GameTests
                 Assert.StartsWith("SHOT_DIVE", shooter.CNS.PlayingAnim.ToString());
                 game.Until(() => Home.Shots == 2, 60);
 
+                // A shot pressed facing away turns to the goal first, waiting out a spin begun meanwhile.
+                Ball.Owner = shooter;
+                game.Until(() => shooter.CNS.IsFreeToMove() && !MatchState.ClockStopped, 300);
+                SkatersAsideBut(shooter);
+                Ball.Owner = shooter;
+                shooter.CNS.Heading = Home.Direction > 0 ? 0 : MathHelper.Pi;
+                shooter.Matrix = Matrix.CreateWorld(shooter.Position, new Vector3(0, 0, -Home.Direction), Vector3.Up);
+                shooter.CNS.OnShotPressed();
+                shooter.CNS.OnSpinPressed();
+                game.Until(() => Home.Shots == 3, 150);
+
                 Actor skater = Human;
                 Ball.Owner = Play.VisitorTeam.Players[3];
                 game.Frames(3);
@@ -358,6 +369,22 @@ namespace GameTests
                 game.Press(Buttons.A);
                 Assert.NotSame(skater, Human);
                 Assert.False(skater.Brain.State is PadControlled);
+
+                // With every other skater held by another pad, A has nobody to switch to.
+                skater = Human;
+                Actor[] held = Home.Players.Where(a => a != skater && !a.IsGoalie).ToArray();
+                float later = MainGame.GameTimeStamp + 600;
+                game.Until(() => MainGame.GameTimeStamp > later, 200);
+                Array.ForEach(held, a => a.IsHuman = true);
+                try
+                {
+                    game.Press(Buttons.A);
+                    Assert.Same(skater, Human);
+                }
+                finally
+                {
+                    Array.ForEach(held, a => a.IsHuman = false);
+                }
             });
         }
 
@@ -375,6 +402,23 @@ namespace GameTests
                 Assert.IsType<Goalie>(Home.Players[0].Brain.State);
                 Assert.All(Home.Players.Skip(1).Where(a => !a.IsHuman), a => Assert.IsType<Defense2>(a.Brain.State));
                 game.Until(() => cpu.Shots == 1, 300);
+
+                // On a loose ball at centre that a teammate is nearer, a winger heads half way to
+                // the middle of his side and 5 m up from the ball, whichever way his team attacks.
+                Team team = Play.Teams.First(t => t.Direction < 0);
+                Actor wing = team.Players.First(a => (a.Role == 1 || a.Role == 2) && !a.IsHuman);
+                Ball.Owner = null;
+                Ball.Position = Vector3.Zero;
+                Ball.Velocity = Vector3.Zero;
+                team.Players.First(a => a != wing && !a.IsGoalie).Position = new Vector3(0, 0, 1);
+                wing.Position = new Vector3(0, 0, 8);
+                wing.NeedLineChange = false;
+                wing.Brain.SetState(typeof(Offense));
+                Offense offense = (Offense)wing.Brain.State;
+                offense.OnBallBounce();
+                offense.Update();
+                Vector3 target = wing.Position + wing.CNS.DesiredMovement;
+                Assert.True(Vector3.Distance(new Vector3(offense.MY_SIDE.middle * 0.5f, 0, 5) * team.Direction, target) < 1e-3f, target.ToString());
             });
         }
 
@@ -383,6 +427,8 @@ namespace GameTests
         {
             InMatch(() =>
             {
+                // The shared HUD set up again, as at the start of another match, credits the goal the same.
+                HUD.Get().Init();
                 FaceoffLost();
                 Actor scorer = ScoreForHome();
                 Actor passer = Ball.AssistMan;
@@ -512,6 +558,9 @@ namespace GameTests
                 Assert.Equal("OVER AND BACK VIOLATION", notice.Caption);
                 Assert.True(notice.Visible && MatchState.ClockStopped && MatchState.BlockedControls);
                 Assert.Same(Play.VisitorTeam.Players[1], Ball.Owner);
+                // Each side lines up in its own formation, in its own attacking half.
+                Assert.All(Play.Teams.SelectMany(t => t.Players).Where(a => !a.IsGoalie && a != Ball.Owner),
+                    a => Assert.True(a.Position.Z * a.MyTeam.Direction > 0.5f, a.Position.ToString()));
                 game.Until(() => !MatchState.ClockStopped, 200);
                 Assert.False(notice.Visible || MatchState.BlockedControls);
                 Assert.Equal(30, MatchState.ShotClock, 0);

@@ -103,7 +103,7 @@ namespace PRIRATIX.BrainState
             Actor opponent = OpponentIn( minX, maxX, minZ, maxZ );
             if( opponent == null )
             {
-                MoveTo(((minX + maxX)*0.25f), ((minZ + maxZ) * 0.5f));
+                MoveTo(((minX + maxX)*0.5f), ((minZ + maxZ) * 0.5f));
                 return;
             }
 

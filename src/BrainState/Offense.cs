@@ -503,7 +503,7 @@ namespace PRIRATIX.BrainState
 
                 if (m_IsLooseBall == true)
                 {
-                    Vector3 point = new Vector3(MY_SIDE.middle, 0.0f, Client.MyTeam.Direction * 10f);
+                    Vector3 point = new Vector3(MY_SIDE.middle * Client.MyTeam.Direction, 0.0f, 10f);
                     point.X = 0.5f * (point.X + bx);
                     point.Z = MathHelper.Min(bz + 5f, point.Z);
                     point.Z = point.Z * Client.MyTeam.Direction;

@@ -124,7 +124,8 @@ namespace PRIRATIX.BrainState
                     }
                 }
 
-                    this.SwitchPlayer(target);
+                    if (target != null)
+                        this.SwitchPlayer(target);
                 }
             }
 
