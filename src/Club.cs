@@ -81,7 +81,7 @@ namespace PRIRATIX
             GoalsAgainst
         }
 
-        private const int NUM_STATS = 4;
+        private const int NUM_STATS = 5;
 
         public int[] SeasonStats = new int[NUM_STATS];
         public int[] CareerStats = new int[NUM_STATS];

@@ -216,7 +216,8 @@ namespace PRIRATIX
             if (match.IsDraw())
             {
                 Debug.ErrorHandler.Error("DRAWFOUND!");
-                m_Draws++;
+                if (!isPlayoff)
+                    m_Draws++;
                 return;
             }
             else if (match.Winner == m_Club)

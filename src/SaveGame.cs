@@ -168,7 +168,11 @@ namespace PRIRATIX
                 stream.Close();
                 closeStoragePath();
             }
-            catch { }
+            catch
+            {
+                Filer.BinaryWriter?.Close();
+                HasDeviceError = true;
+            }
         }
 
         public static void SaveCurrentGame()
@@ -196,6 +200,7 @@ namespace PRIRATIX
             }
             catch
             {
+                Filer.BinaryWriter?.Close();
                 HasDeviceError = true;
             }
             NeedSaving = false;
@@ -351,8 +356,15 @@ namespace PRIRATIX
         public static void LoadCurrentGame()
         {
             Stream stream = openFileForBinaryReading(CurrentSaveSlot.FileName);
-            League.BinaryRead();
-            stream.Close();
+            try
+            {
+                League.BinaryRead();
+            }
+            finally
+            {
+                stream.Close();
+                closeStoragePath();
+            }
             PRIRATIX.Debug.ErrorHandler.Log("Load Successful. File: " + CurrentSaveSlot.FileName);
         }
     }

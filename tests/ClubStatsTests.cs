@@ -16,6 +16,8 @@ namespace GameTests
 
             Assert.Equal(new[] { 1, 1, 0 }, new[] { home.CareerStats[0], home.CareerStats[1], home.CareerStats[2] });
             Assert.Equal(new[] { 1, 0, 1 }, new[] { visitor.SeasonStats[0], visitor.SeasonStats[1], visitor.SeasonStats[2] });
+            // Each result stat has its slot, goals against the last.
+            Assert.Equal(0, home.CareerStats[(int)Club.ResultStats.GoalsAgainst] + home.SeasonStats[(int)Club.ResultStats.GoalsAgainst]);
         }
     }
 }
