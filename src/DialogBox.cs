@@ -82,7 +82,7 @@ namespace PRIRATIX
             while (str.Length > 0)
             {
                 string s = str;
-                while (width > maxX)
+                while (width > maxX && s.LastIndexOf(' ') > 0)
                 {
                     s = RemoveWord(s);
                     width = font.MeasureString(s).X * Graphics.FontScale;

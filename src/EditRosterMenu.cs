@@ -191,6 +191,7 @@ namespace PRIRATIX
 
                     EditPlayer.FullName = EditPlayer.FirstName + " " + EditPlayer.LastName;
                     (nameChanger as DoubleLabel).CaptionRight = retStr;
+                    (GetItemByID(NAME_LABEL) as Label).Caption = EditPlayer.FullName;
                 }
             }
         }

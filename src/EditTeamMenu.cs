@@ -143,6 +143,7 @@ namespace PRIRATIX
                     clubIndex = ClubManager.Clubs.Length - 1;
                 }
 
+                OnSave(null);
                 EditClub = ClubManager.Clubs[clubIndex];
                 SetColorPickers();
                 UpdateLabels();
@@ -156,6 +157,7 @@ namespace PRIRATIX
                     clubIndex = 0;
                 }
 
+                OnSave(null);
                 EditClub = ClubManager.Clubs[clubIndex];
                 SetColorPickers();
                 UpdateLabels();

@@ -39,6 +39,9 @@ namespace PRIRATIX
 
         public float TopNubOffset = 0;
 
+        // Column count kept for a grid that has no rows yet
+        int m_NumColumns = 0;
+
         // # of rows
         public int NumRows
         {
@@ -76,7 +79,7 @@ namespace PRIRATIX
             {
                 if (Cells == null || Cells.Length == 0)
                 {
-                    return 0;
+                    return m_NumColumns;
                 }
                 return Cells[0].Length;
             }
@@ -91,6 +94,7 @@ namespace PRIRATIX
         public void SetupNewGrid(int numrows, int numcolumns)
         {
             Cells = new Cell[numrows][];
+            m_NumColumns = numcolumns;
 
             for (int j = 0; j < numrows; j++)
             {
@@ -241,7 +245,7 @@ namespace PRIRATIX
             y = origY + (rowHeight * Height);
             y -= (rowHeight * Height) / 2;
             nubHeight = ((x - Left) / 32);
-            if (Cells != null)
+            if (NumRows > 0 && NumColumns > 0)
             {
                 menu.DrawTexture(m_BottomNub, Left, y, (x - Left), nubHeight, Cells[0][0].BackColor);
                 menu.DrawTexture(m_TopNub, Left, Top - nubHeight + TopNubOffset - (rowHeight * Height) / 2, (x - Left), nubHeight, Cells[0][0].BackColor);

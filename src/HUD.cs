@@ -217,6 +217,7 @@ namespace PRIRATIX
             (GetItemByID(LINE_VISITOR) as Label).Color = Microsoft.Xna.Framework.Color.Transparent;
 
             // Get the fighting bar layout resource list
+            fightBars.Clear();
             fightBars.Add(GetItemByID(FIGHTER_BAR_1));
             fightBars.Add(GetItemByID(FIGHTER_BAR_2));
             fightBars.Add(GetItemByID(FIGHTER_LABEL_1));
@@ -230,6 +231,7 @@ namespace PRIRATIX
 
             // Scorer labels
             buttonIndex = MenuObjects.IndexOf(GetItemByID(GOAL_LABEL_START));
+            scorerObjects.Clear();
             // The item at GOAL_LABEL_START and the two after it form the scorer group, which is
             // parked the same way until ShowScorerLabels.
             for (int i = buttonIndex; i < buttonIndex + 3; ++i)

@@ -282,7 +282,7 @@ namespace PRIRATIX
                 }
             }
 
-            if (ControllingPad.JustPressed(Actions.MENU_DOWN))
+            if (ControllingPad.JustPressed(Actions.MENU_DOWN) && MenuObjects.Count > 0)
             {
                 // The same search downward; the modulo wraps from the last item back to 0.
                 watchDogTimer = MenuObjects.Count;
@@ -372,11 +372,12 @@ namespace PRIRATIX
 
         internal void MoveBefore(GUIObject cont1, GUIObject cont2)
         {
-            // cont2's index is read before cont1 is removed. When cont1 sat after cont2 it lands
-            // directly in front of it: [A,B,C] with MoveBefore(C, A) gives [C,A,B].
+            // cont2's index is read after cont1 is removed, so cont1 lands directly in front of
+            // it from either side: [A,B,C] with MoveBefore(C, A) gives [C,A,B], and
+            // MoveBefore(A, C) gives [B,A,C].
+            MenuObjects.Remove(cont1);
             int before = MenuObjects.IndexOf(cont2);
 
-            MenuObjects.Remove(cont1);
             MenuObjects.Insert(before, cont1);
         }
 

@@ -62,7 +62,7 @@ namespace PRIRATIX
           m_TimeLeft -= elapsedTime;
         }
 
-        float delta = 1.0f - Math.Max(0, m_TimeLeft / m_TotalTime);
+        float delta = m_TimeLeft <= 0 ? 1.0f : 1.0f - Math.Max(0, m_TimeLeft / m_TotalTime);
        
         m_CurrentPosition = Vector2.Lerp(m_StartPosition, m_DesiredPosition, delta);
         m_CurrentDimensions = Vector2.Lerp(m_StartDimensions, m_DesiredDimensions, delta);
@@ -161,7 +161,7 @@ namespace PRIRATIX
 
       s.Set(
         s.m_CurrentPosition, s.OriginalPosition,
-        s.m_DesiredDimensions, s.OriginalDimensions,
+        s.m_CurrentDimensions, s.OriginalDimensions,
         s.m_CurrentColor, s.OriginalColor, time
       );
     }

@@ -50,6 +50,10 @@ namespace PRIRATIX
             p.Height = this.Height;
             p.Width = this.Width;
             p.Texture = this.Texture;
+            p.Color = this.Color;
+            p.Throb = this.Throb;
+            p.ThrobMagnitude = this.ThrobMagnitude;
+            p.m_ScrollSpeedX = this.m_ScrollSpeedX;
             return p;
         }
 

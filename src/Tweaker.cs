@@ -153,12 +153,15 @@ namespace PRIRATIX
 
         public static void AdjustValue(float delta)
         {
-            m_Map[m_Keys[m_CurrentIndex]] = (float)m_Map[m_Keys[m_CurrentIndex]] + delta;        
+            if (m_Map[m_Keys[m_CurrentIndex]] is float)
+                m_Map[m_Keys[m_CurrentIndex]] = (float)m_Map[m_Keys[m_CurrentIndex]] + delta;        
         }
 
 
         public static void NextVar()
         {
+            if (m_Keys.Count < 1)
+                return;
             m_CurrentIndex++;
             m_CurrentIndex %= m_Keys.Count;
             showString = true;

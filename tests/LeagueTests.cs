@@ -564,6 +564,10 @@ namespace GameTests
             game.Press(Buttons.DPadRight);
             Color picked = ((ColorSelector)Top.GetItemByID(3)).SelectedColor;
             Assert.NotEqual(before, picked);
+            // Moving to another club and back keeps the edit.
+            game.Press(Buttons.RightShoulder);
+            game.Press(Buttons.LeftShoulder);
+            Assert.Equal(picked, ((ColorSelector)Top.GetItemByID(3)).SelectedColor);
             Type("OnChangeName", "Toronto Thunder");
             Assert.Equal("Toronto Thunder", Caption(2));
             game.Press(Buttons.B);
