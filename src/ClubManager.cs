@@ -131,7 +131,7 @@ namespace PRIRATIX
                         }
 
                         //loop through player skills
-                        for (int s = 6; s <= NUM_CLUBS; s++)
+                        for (int s = 6; s <= 10; s++)
                         {
                             int skillValue = 66;
                             if (split.Length > s && split[s].Length > 0)
