@@ -270,13 +270,13 @@ namespace PRIRATIX
             float runningavg = 0;
             foreach (ClubPlayer player in Players)
             {
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < ClubPlayer.SKILL_COUNT; i++)
                 {
                     runningavg += player.Skill[i];
                 }
             }
 
-            m_OverallRating = (int)(runningavg / (Players.Count * 5));
+            m_OverallRating = (int)(runningavg / (Players.Count * ClubPlayer.SKILL_COUNT));
         }
     }
 }

@@ -64,7 +64,7 @@ namespace PRIRATIX
 
             Stream stream = TitleContainer.OpenStream("Content/ExportedPlayers.csv");
 
-            ClubPlayer.Skills[] skillTypes = new ClubPlayer.Skills[5] 
+            ClubPlayer.Skills[] skillTypes = new ClubPlayer.Skills[ClubPlayer.SKILL_COUNT] 
                 { ClubPlayer.Skills.SPEED, ClubPlayer.Skills.SHOT_POWER, ClubPlayer.Skills.SHOT_ACCURACY, ClubPlayer.Skills.BODY_CHECKING, ClubPlayer.Skills.BALLHANDLING };
 
             using (StreamReader reader = new StreamReader(stream))

@@ -36,7 +36,7 @@ namespace PRIRATIX
         }
         public PositionType Position;
         public PlayerStats SeasonStats = new PlayerStats();
-        public float[] Skill = new float[5];
+        public float[] Skill = new float[SKILL_COUNT];
 
         public const int SKILL_COUNT = 5;
         public enum Skills
