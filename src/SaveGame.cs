@@ -97,7 +97,7 @@ namespace PRIRATIX
         {
             //Init high scores
             HighScores = new List<HighScore>();
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < NUM_HIGHSCORES; i++)
             {
                 HighScore score = new HighScore();
                 score.Name = defNames[i];
