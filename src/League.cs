@@ -152,13 +152,13 @@ namespace PRIRATIX
 
             Sched = new Schedule();
 
-            Dictionary<string, ClubStats> platoon = new Dictionary<string, ClubStats>();
+            Dictionary<string, ClubStats> clubStatsByCity = new Dictionary<string, ClubStats>();
 
             foreach (Pool pool in Pools)
             {
                 foreach (ClubStats cs in pool.GetStandings())
                 {
-                    platoon.Add(cs.Club.Name.Split(' ')[0], cs);
+                    clubStatsByCity.Add(cs.Club.Name.Split(' ')[0], cs);
                 }
             }
 
@@ -172,9 +172,9 @@ namespace PRIRATIX
                 {
                     string line = sr.ReadLine();
                     string[] lnSpt = line.Split(',');
-                    Debug.ErrorHandler.Assert(platoon.ContainsKey(lnSpt[0]));
-                    Debug.ErrorHandler.Assert(platoon.ContainsKey(lnSpt[2]));
-                    Sched.AddMatch(platoon[lnSpt[0]], platoon[lnSpt[2]]);
+                    Debug.ErrorHandler.Assert(clubStatsByCity.ContainsKey(lnSpt[0]));
+                    Debug.ErrorHandler.Assert(clubStatsByCity.ContainsKey(lnSpt[2]));
+                    Sched.AddMatch(clubStatsByCity[lnSpt[0]], clubStatsByCity[lnSpt[2]]);
                 }
             }
 
