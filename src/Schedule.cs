@@ -29,10 +29,10 @@ namespace PRIRATIX
         public static Schedule BinaryRead()
         {
             Schedule obj = new Schedule();
-            obj.BinaryReadSingle();
+            obj.BinaryReadFields();
             return obj;
         }
-        private void BinaryReadSingle()
+        private void BinaryReadFields()
         {
             m_NumRounds = Filer.BinaryReadInt();
             m_RoundStartIndex = new List<int>();
