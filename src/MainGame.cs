@@ -339,11 +339,11 @@ namespace PRIRATIX
             if (m_FrameCount >= 30)
             {
                 m_FPSWatch.Stop();
-                int m_FPSTimeStamp = (int)m_FPSWatch.ElapsedMilliseconds;
+                int fpsTimeStamp = (int)m_FPSWatch.ElapsedMilliseconds;
 
-                int deltaTime = (m_FPSTimeStamp - m_LastFPSTime);
+                int deltaTime = (fpsTimeStamp - m_LastFPSTime);
                 FPS = (float)m_FrameCount * 1000f / deltaTime;
-                m_LastFPSTime = m_FPSTimeStamp;
+                m_LastFPSTime = fpsTimeStamp;
                 m_FrameCount = 0;
                 m_FPSWatch.Start();
             }
