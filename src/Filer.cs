@@ -162,8 +162,7 @@ namespace PRIRATIX
 
     public static String BinaryReadString()
     {
-      String str = BinaryReader.ReadString();
-      return str;
+      return BinaryReader.ReadString();
     }
 
     public static int BinaryReadInt()
