@@ -16,10 +16,10 @@ namespace PRIRATIX
 
         }
 
-        public void Poizo(Vector3 lookAt,Vector3 position,float FOV)
+        public void SetView(Vector3 lookAt,Vector3 position,float FOV)
         {
         }
-        public void Poizo(Vector3 lookAt, Vector3 position, float FOV, float time)
+        public void SetView(Vector3 lookAt, Vector3 position, float FOV, float time)
         {
         }
 
