@@ -289,11 +289,11 @@ namespace PRIRATIX
 
 
                     int w = 75;
-                    int h = (((int)w) * textTex.Height) / textTex.Width;
+                    int h = (w * textTex.Height) / textTex.Width;
                     if (textTex.Height > textTex.Width)
                     {
                         h = 75;
-                        w = (((int)h) * textTex.Width) / textTex.Height;
+                        w = (h * textTex.Width) / textTex.Height;
                     }
                     
                     sb.Draw(textTex, new Rectangle((int)(logoCenterX - w), (int)(logoCenterX - h), w * 2, h * 2), Color.White);
@@ -405,11 +405,11 @@ namespace PRIRATIX
                                       stringS, new Vector2(myX, 1.0f), SpriteEffects.None, 0.0f);
 
                     int w = 75;
-                    int h = (((int)w) * textTex.Height) / textTex.Width;
+                    int h = (w * textTex.Height) / textTex.Width;
                     if (textTex.Height > textTex.Width)
                     {
                         h = 75;
-                        w = (((int)h) * textTex.Width) / textTex.Height;
+                        w = (h * textTex.Width) / textTex.Height;
                     }
                     
                     m_SpriteBatch.Draw(textTex, new Rectangle(165 - w, 165 - h, w * 2, h * 2), Color.White);

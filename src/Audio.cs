@@ -259,7 +259,7 @@ namespace PRIRATIX
                 return null;
 
 
-            Cue soundEffect = m_SoundEffect[(int)snd] as Cue;
+            Cue soundEffect = m_SoundEffect[(int)snd];
             PlayList.RemoveAll(cue => cue.IsStopped);
             soundEffect.Play();
 

@@ -75,7 +75,7 @@ namespace PRIRATIX
             GFXDevice.SetVertexBuffer( part.VertexBuffer );
             GFXDevice.Indices = part.IndexBuffer;
 
-            Effect effect = mesh.Effects[ 0 ] as Effect;
+            Effect effect = mesh.Effects[ 0 ];
 
             effect.CurrentTechnique.Passes[ 0 ].Apply();
 

@@ -50,7 +50,7 @@ namespace PRIRATIX
             // add sparks in a ring
             for (int i = 0; i < PunchSparkExplosion.Settings.ParticlesPerSecond; i++)
             {
-                float angle = ((float)i / (float)PunchSparkExplosion.Settings.ParticlesPerSecond) * MathHelper.TwoPi;
+                float angle = ((float)i / PunchSparkExplosion.Settings.ParticlesPerSecond) * MathHelper.TwoPi;
 
                 float x = -(float)Math.Sin(angle);
                 float y = (float)Math.Cos(angle);

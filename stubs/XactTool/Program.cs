@@ -89,7 +89,7 @@ namespace XactTool
         static void WriteHeaderStart(BinaryWriter w, string magic, ushort version)
         {
             w.Write(Encoding.ASCII.GetBytes(magic));
-            w.Write((ushort)version); // tool version
+            w.Write(version);         // tool version
             w.Write(version);         // format version
             w.Write((ushort)0);       // crc (not checked)
             w.Write(0L);               // timestamp (left 0 for reproducible output)
