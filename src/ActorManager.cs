@@ -356,7 +356,7 @@ namespace PRIRATIX
 
                 textTex = AllActors[actorNum].MyTeam.Club.LogoTexture;
 
-                for (int j = 0; j < 6; j++)
+                for (int j = 0; j < ACTORS_PER_TEAM; j++)
                 {
 
                     if (AllActors[actorNum].ClubPlayer.IsDarkSkinned)

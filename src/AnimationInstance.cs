@@ -93,7 +93,7 @@ namespace PRIRATIX
         {
             // The pose array is fixed at 28 matrices, so bind poses and copied poses must fit in
             // it.
-            boneTransforms = new Matrix[28];
+            boneTransforms = new Matrix[AnimationPlayer.BONE_COUNT];
             skinningData = skinData;
             m_NoteCallback = noteCallBack;
         }

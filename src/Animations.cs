@@ -263,7 +263,7 @@ namespace PRIRATIX
 
 
             // we use these below to map from 1 bone to another
-            int[] boneMap = new int[28];
+            int[] boneMap = new int[AnimationPlayer.BONE_COUNT];
             var nameMap = ActorManager.BoneNameMap;
 
             // flip the attack notes

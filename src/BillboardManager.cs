@@ -337,7 +337,7 @@ namespace PRIRATIX
 
                     Vector3 pos = Billboards[i].Position;
 
-                    if (k < 5)
+                    if (k < NUM_FAN_MODELS)
                         pos += new Vector3(PRIRATIXMath.RandomFloat(-0.100f, 0.100f), PRIRATIXMath.RandomFloat(-0.100f, 0.100f), PRIRATIXMath.RandomFloat(-0.100f, 0.100f));
                     else
                         pos += new Vector3(PRIRATIXMath.RandomFloat(-0.04f, 0.04f), PRIRATIXMath.RandomFloat(-0.03f, 0.03f), 0f);
@@ -351,7 +351,7 @@ namespace PRIRATIX
                     textureCoordinateTopRight.X = textureCoordinateBottomRight.X-textureHeightFactor;
                     textureCoordinateTopRight.Y = textureCoordinateBottomRight.Y + 1;
                      
-                    if (k >= 5)
+                    if (k >= NUM_FAN_MODELS)
                     {
                         textureCoordinateBottomRight = new Vector2(1.0f, 0.0f);
                         textureCoordinateTopRight = new Vector2(0.0f, 1.0f);

@@ -87,11 +87,11 @@ namespace PRIRATIX
             if (m_Viewport != null)
                 return;
 
-            m_Viewport = new Viewport[5];
+            m_Viewport = new Viewport[BillboardManager.NUM_FAN_MODELS];
             int width = 204;
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < BillboardManager.NUM_FAN_MODELS; ++i)
             {
-                m_Viewport[i] = new Viewport(i * width, 0, width, 512);
+                m_Viewport[i] = new Viewport(i * width, 0, width, BillboardManager.TEXTURE_SIZE_Y);
             }
         }
 

@@ -184,7 +184,7 @@ namespace PRIRATIX
 
             for (int i = 0; i < RibbonLength; i++)
             {
-                float timeBack = 1f - (float)(i + 1) / 15f;
+                float timeBack = 1f - (float)(i + 1) / RibbonLength;
                 RibbonSegment ribbonSegment = new RibbonSegment(TopPoint, BottomPoint);
                 segments.Add(ribbonSegment);
             }
