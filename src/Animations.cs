@@ -323,26 +323,26 @@ namespace PRIRATIX
             int numBones = skinData.BindPose.Count;
             Matrix[] boneTransformClip = new Matrix[numBones];
             Matrix[] boneTransformDup = new Matrix[numBones];
-            List<Keyframe> keysClip = new List<Keyframe>();
             List<Keyframe> keysDup = new List<Keyframe>();
+            List<Keyframe> keysClip = new List<Keyframe>();
 
             int curKey = 0;
             while (curKey < dupClip.Keyframes.Count)
             {
-                keysClip.Clear();
                 keysDup.Clear();
+                keysClip.Clear();
 
                 // grab the keyframes at a specific time, one for each bone
                 float time = dupClip.Keyframes[curKey].Time;
                 for (int k = 0; k < numBones; ++k)
                 {
-                    keysClip.Add(dupClip.Keyframes[curKey + k]);
-                    keysDup.Add(clip.Keyframes[curKey + k]);
+                    keysDup.Add(dupClip.Keyframes[curKey + k]);
+                    keysClip.Add(clip.Keyframes[curKey + k]);
 
-                    ErrorHandler.Assert(keysClip[k].Time == time);
                     ErrorHandler.Assert(keysDup[k].Time == time);
-                    ErrorHandler.Assert(keysDup[k].Bone == keysClip[k].Bone);
-                    ErrorHandler.Assert(keysDup[k].Bone == k);
+                    ErrorHandler.Assert(keysClip[k].Time == time);
+                    ErrorHandler.Assert(keysClip[k].Bone == keysDup[k].Bone);
+                    ErrorHandler.Assert(keysClip[k].Bone == k);
                 }
 
                 // build the heirarchy transforms
@@ -354,25 +354,25 @@ namespace PRIRATIX
                 for (int bone = 1; bone < numBones; ++bone)
                 {
                     int parentBone = skinData.SkeletonHierarchy[bone];
-                    boneTransformClip[bone] = keysDup[parentBone].Transform * boneTransformClip[parentBone];
+                    boneTransformClip[bone] = keysClip[parentBone].Transform * boneTransformClip[parentBone];
                 }
 
                 for (int bone = 1; bone < numBones; ++bone)
                 {
                     int parentBone = skinData.SkeletonHierarchy[bone];
-                    boneTransformDup[bone] = keysClip[parentBone].Transform * boneTransformDup[parentBone];
+                    boneTransformDup[bone] = keysDup[parentBone].Transform * boneTransformDup[parentBone];
 
                     // get the bone's opposite
                     int oppositeBone = boneMap[bone];
 
-                    Matrix invBoneTransformClip = Matrix.Invert(boneTransformDup[bone]);
-                    Matrix xformClip = keysDup[oppositeBone].Transform;
-                    keysClip[bone].Transform = Matrix.Invert(skinData.InverseBindPose[bone]) * forwardRemoval
+                    Matrix invBoneTransformDup = Matrix.Invert(boneTransformDup[bone]);
+                    Matrix xformClip = keysClip[oppositeBone].Transform;
+                    keysDup[bone].Transform = Matrix.Invert(skinData.InverseBindPose[bone]) * forwardRemoval
                         * skinData.InverseBindPose[oppositeBone]
                         * xformClip
                         * boneTransformClip[oppositeBone]
                         * backwardRemoval
-                        * invBoneTransformClip;
+                        * invBoneTransformDup;
                 }
 
                 curKey += numBones;
