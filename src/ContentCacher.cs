@@ -95,22 +95,15 @@ namespace PRIRATIX
         //Workaround for android copy on save issue - can specify seperate name to load
         public static SpriteFont GetFont(string filename)
         {
-            SpriteFont font;
-            font = ContentManager.Load<SpriteFont>(filename);
-            return font;
+            return ContentManager.Load<SpriteFont>(filename);
         }
         public static Effect GetEffect(string filename)
         {
-            Effect effect;
-            effect = ContentManager.Load<Effect>(filename);
-
-            return effect;
+            return ContentManager.Load<Effect>(filename);
         }
         public static AnimationClip GetAnimation(string filePath)
         {
-            AnimationClip ac = ContentManager.Load<AnimationClip>(filePath);
-
-            return ac;
+            return ContentManager.Load<AnimationClip>(filePath);
         }
         public static Model GetModel(string filename)
         {
