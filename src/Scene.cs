@@ -158,12 +158,12 @@ namespace PRIRATIX
         }
 
         /// <summary>
-        /// A positive num opens door2. Any other value, 0 included, opens door1, and the other
+        /// A positive direction opens door2. Any other value, 0 included, opens door1, and the other
         /// door's target is left as it was.
         /// </summary>
-        public static void HideDoor(float num)
+        public static void HideDoor(float direction)
         {
-            if (num > 0)
+            if (direction > 0)
                 targetDoorAngles[1] = 3 * MathHelper.PiOver2 / 2;
             else
                 targetDoorAngles[0] = 3 * MathHelper.PiOver2 / 2;
