@@ -94,8 +94,8 @@ namespace PRIRATIX
             }
             else if (skillNum >= -1 && skillNum < 5)
             {
-                GetItemByID(7).Show();
-                GetItemByID(7).Position.Y = SelectedObject.Position.Y;
+                GetItemByID(ARROWS).Show();
+                GetItemByID(ARROWS).Position.Y = SelectedObject.Position.Y;
 
                 int labelVal = int.Parse((SelectedObject as DoubleLabel).CaptionRight);
                 int olderVal = labelVal;
@@ -180,7 +180,7 @@ namespace PRIRATIX
                 }
                 if (acceptString)
                 {
-                    if (nameChanger == GetItemByID(3))
+                    if (nameChanger == GetItemByID(SKILL_EDIT_START))
                     {
                         EditPlayer.FirstName = retStr;
                     }

@@ -67,12 +67,12 @@ namespace PRIRATIX
 
             if( OneTeamOnly )
             {
-                GetItemByID( 4 ).Hide();
-                GetItemByID( 2 ).Hide();
-                float offsetNeeded = 0.5f - GetItemByID( 3 ).Position.X;
+                GetItemByID( VISITOR_PIC ).Hide();
+                GetItemByID( VISITOR_LABEL ).Hide();
+                float offsetNeeded = 0.5f - GetItemByID( HOME_PIC ).Position.X;
                 //Center
-                GetItemByID( 3 ).Position.X = 0.5f;
-                GetItemByID( 1 ).Position.X = 0.5f;
+                GetItemByID( HOME_PIC ).Position.X = 0.5f;
+                GetItemByID( HOME_LABEL ).Position.X = 0.5f;
 
                 GetItemByID( ARROW_1 ).Position.X += offsetNeeded;
                 GetItemByID( ARROW_2 ).Position.X += offsetNeeded;

@@ -12,7 +12,7 @@ namespace PRIRATIX
         if (League.IsInPlayoffs)
         {
             List<Match> matches = League.Sched.AllMatches;
-            int baseMatchItem = base.MenuObjects.IndexOf(base.GetItemByID(1));
+            int baseMatchItem = base.MenuObjects.IndexOf(base.GetItemByID(ROUND_1_START));
             for (int i = 0; i < matches.Count; i++)
             {
                 DoubleLabel horizontalLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
@@ -50,7 +50,7 @@ namespace PRIRATIX
         }
         else
         {
-            int baseMatchItem = base.MenuObjects.IndexOf(base.GetItemByID(1));
+            int baseMatchItem = base.MenuObjects.IndexOf(base.GetItemByID(ROUND_1_START));
             
             for (int i = 0; i < 4; i++)
             {
