@@ -311,13 +311,13 @@ namespace PRIRATIX
             int mins = (int)TimeLeft / 60;
             int secs = (int)TimeLeft - ((int)(TimeLeft / 60.0f)) * 60;
             mins %= 100;
-            m_TimeString[0] = (char)(mins <= 9 ? ' ' : ((char)('0' + mins / 10)));
+            m_TimeString[0] = mins <= 9 ? ' ' : ((char)('0' + mins / 10));
             m_TimeString[1] = (char)('0' + mins % 10);
             m_TimeString[3] = (char)('0' + secs / 10);
             m_TimeString[4] = (char)('0' + secs % 10);
 
             secs = (int)Math.Ceiling(MatchState.ShotClock);
-            m_ShotClockString[0] = (char)(secs <= 9 ? ' ' : ((char)('0' + secs / 10)));
+            m_ShotClockString[0] = secs <= 9 ? ' ' : ((char)('0' + secs / 10));
             m_ShotClockString[1] = (char)('0' + secs % 10);
         }
 

@@ -49,7 +49,7 @@ namespace PRIRATIX
                 ((GetItemByID(STATUS_LABEL) as Label)).Caption = "END OF GAME";
 
             /* We have just fetched the labels by hand, so grab their starting indicies, these are stable.*/
-            Int32 start = (Int32)MenuObjects.IndexOf(GetItemByID(HOME_TEAM_START));
+            Int32 start = MenuObjects.IndexOf(GetItemByID(HOME_TEAM_START));
 
             (((MenuObjects[start++])) as Label).Caption = GamePlay.Get().HomeTeam.Club.Name;
             (((MenuObjects[start++])) as Label).Caption = GamePlay.Get().VisitorTeam.Club.Name;

@@ -62,13 +62,13 @@ namespace PRIRATIX
             {
                 if (m_XOffset < max)
                     m_XOffset += speed * MainGame.ElapsedRealTime;
-                m_XOffset = (float)Math.Min(max, m_XOffset);
+                m_XOffset = Math.Min(max, m_XOffset);
             }
             else
             {
                 if (m_XOffset > 0)
                     m_XOffset -= speed * MainGame.ElapsedRealTime;
-                m_XOffset = (float)Math.Max(0, m_XOffset);
+                m_XOffset = Math.Max(0, m_XOffset);
             }
         }
 
