@@ -109,11 +109,11 @@ namespace PRIRATIX
         {
             overlay.CurrentSlideType = this.SlideType;
             overlay.CurrentFadeType = this.FadeType;
-            int re = MainGame.RealTimeStamp;
+            int now = MainGame.RealTimeStamp;
 
-            float delta = re - m_TimeStamp;
+            float delta = now - m_TimeStamp;
             m_ScrollPosX -= m_ScrollSpeedX * (delta) / 1000.0f;
-            m_TimeStamp = re;
+            m_TimeStamp = now;
             while (m_ScrollPosX > 1.0f)
                 m_ScrollPosX -= 1.0f;
             while (m_ScrollPosX < 0.0f)
@@ -132,11 +132,11 @@ namespace PRIRATIX
                 
             }
             
-            Vector2 heheh = Position;
+            Vector2 savedPosition = Position;
             overlay.DrawTexture(m_Texture, Left-m_ScrollPosX - Width * (newWidthHeightFactor - 1.0f) / 2, Top -  Height * (newWidthHeightFactor - 1.0f) / 2, Width * newWidthHeightFactor, Height * newWidthHeightFactor, Color);
             if (m_ScrollPosX != 0)
                 overlay.DrawTexture(m_Texture, Left + Width - m_ScrollPosX, Top, Width, Height, Color);
-            Position = heheh;
+            Position = savedPosition;
             base.Draw(overlay);
             overlay.CurrentSlideType = SlideTypes.DefaultValue;
             overlay.CurrentFadeType = FadeTypes.DefaultValue;
@@ -147,11 +147,11 @@ namespace PRIRATIX
         {
             overlay.CurrentSlideType = this.SlideType;
 
-            int re = MainGame.RealTimeStamp;
+            int now = MainGame.RealTimeStamp;
 
-            float delta = re - m_TimeStamp;
+            float delta = now - m_TimeStamp;
             m_ScrollPosX -= m_ScrollSpeedX * (delta) / 1000.0f;
-            m_TimeStamp = re;
+            m_TimeStamp = now;
             while (m_ScrollPosX > 1.0f)
                 m_ScrollPosX -= 1.0f;
             while (m_ScrollPosX < 0.0f)
