@@ -15,28 +15,28 @@ namespace PRIRATIX
             int baseMatchItem = base.MenuObjects.IndexOf(base.GetItemByID(ROUND_1_START));
             for (int i = 0; i < matches.Count; i++)
             {
-                DoubleLabel horizontalLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
-                DoubleLabel label2 = base.MenuObjects[baseMatchItem++] as DoubleLabel;
+                DoubleLabel homeLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
+                DoubleLabel visitorLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
                 if (matches[i].HomeTeamStats == null)
                 {
-                    horizontalLabel.CaptionLeft = "";
-                    label2.CaptionLeft = "";
-                    horizontalLabel.CaptionRight = "-";
-                    label2.CaptionRight = "-";
+                    homeLabel.CaptionLeft = "";
+                    visitorLabel.CaptionLeft = "";
+                    homeLabel.CaptionRight = "-";
+                    visitorLabel.CaptionRight = "-";
                 }
                 else if (!matches[i].IsCompleted())
                 {
-                    horizontalLabel.CaptionLeft = matches[i].HomeTeam.Name.Split(new char[] { ' ' })[0];
-                    label2.CaptionLeft = matches[i].VisitorTeam.Name.Split(new char[] { ' ' })[0];
-                    horizontalLabel.CaptionRight = "-";
-                    label2.CaptionRight = "-";
+                    homeLabel.CaptionLeft = matches[i].HomeTeam.Name.Split(new char[] { ' ' })[0];
+                    visitorLabel.CaptionLeft = matches[i].VisitorTeam.Name.Split(new char[] { ' ' })[0];
+                    homeLabel.CaptionRight = "-";
+                    visitorLabel.CaptionRight = "-";
                 }
                 else
                 {
-                    horizontalLabel.CaptionLeft = matches[i].HomeTeam.Name.Split(new char[] { ' ' })[0];
-                    label2.CaptionLeft = matches[i].VisitorTeam.Name.Split(new char[] { ' ' })[0];
-                    horizontalLabel.CaptionRight = matches[i].HomeScore.ToString();
-                    label2.CaptionRight = matches[i].VisitorScore.ToString();
+                    homeLabel.CaptionLeft = matches[i].HomeTeam.Name.Split(new char[] { ' ' })[0];
+                    visitorLabel.CaptionLeft = matches[i].VisitorTeam.Name.Split(new char[] { ' ' })[0];
+                    homeLabel.CaptionRight = matches[i].HomeScore.ToString();
+                    visitorLabel.CaptionRight = matches[i].VisitorScore.ToString();
                 }
             }
             if (matches[matches.Count - 1].IsCompleted())
@@ -54,24 +54,24 @@ namespace PRIRATIX
             
             for (int i = 0; i < 4; i++)
             {
-                DoubleLabel l2 = base.MenuObjects[baseMatchItem++] as DoubleLabel;
-                DoubleLabel l3 = base.MenuObjects[baseMatchItem++] as DoubleLabel;
-                l2.CaptionLeft = "";
-                l3.CaptionLeft = "";
-                l2.CaptionRight = "-";
-                l3.CaptionRight = "-";
+                DoubleLabel homeLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
+                DoubleLabel visitorLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
+                homeLabel.CaptionLeft = "";
+                visitorLabel.CaptionLeft = "";
+                homeLabel.CaptionRight = "-";
+                visitorLabel.CaptionRight = "-";
             }
             for (int i = 0; i < 3; i++)
             {
-                DoubleLabel l4 = base.MenuObjects[baseMatchItem++] as DoubleLabel;
-                DoubleLabel l5 = base.MenuObjects[baseMatchItem++] as DoubleLabel;
-                l4.CaptionLeft = "";
-                l5.CaptionLeft = "";
-                l4.CaptionRight = "-";
-                l5.CaptionRight = "-";
+                DoubleLabel homeLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
+                DoubleLabel visitorLabel = base.MenuObjects[baseMatchItem++] as DoubleLabel;
+                homeLabel.CaptionLeft = "";
+                visitorLabel.CaptionLeft = "";
+                homeLabel.CaptionRight = "-";
+                visitorLabel.CaptionRight = "-";
             }
-            DoubleLabel l6 = base.MenuObjects[baseMatchItem] as DoubleLabel;
-            l6.CaptionLeft = "";
+            DoubleLabel winnerLabel = base.MenuObjects[baseMatchItem] as DoubleLabel;
+            winnerLabel.CaptionLeft = "";
         }
     }
 
