@@ -475,7 +475,7 @@ namespace PRIRATIX.BrainState
             float bx = Ball.Position.X;
             float bz = Ball.Position.Z * Client.MyTeam.Direction;
 
-            if (Client.Role == 1 || Client.Role == 2)//Wing positions.
+            if (Client.Role == ActorRole.WingL || Client.Role == ActorRole.WingR)//Wing positions.
             {
                 if (Ball.Owner != null && Ball.Owner.IsGoalie == true)
                 {
@@ -523,7 +523,7 @@ namespace PRIRATIX.BrainState
                 return;
             }
 
-            if (Client.Role == 3 || Client.Role == 4)//Defenders
+            if (Client.Role == ActorRole.DefenderL || Client.Role == ActorRole.DefenderR)//Defenders
             {
                 {
                     if (BallIn(MIDDLE_LANE, DEEP))
@@ -555,7 +555,7 @@ namespace PRIRATIX.BrainState
                 }
             }
 
-            if (Client.Role == 5)//Center
+            if (Client.Role == ActorRole.Center)//Center
             {
                 {
                     if (BallIn(RIGHT_WING, DEEP) || BallIn(LEFT_WING, DEEP))
