@@ -113,7 +113,7 @@ namespace PRIRATIX
         private static XBoxPad m_Pad4 = new XBoxPad(PlayerIndex.Four);
 
         //Maps an action to a button
-        private Buttons[] m_actionMap = new Buttons[21];
+        private Buttons[] m_actionMap = new Buttons[NUM_ACTIONS];
         //The buttons to cue
         private static Buttons[] m_ButtonsToCue = new Buttons[]  {Buttons.A,Buttons.B,Buttons.X,Buttons.Y,
                                                                 Buttons.RightTrigger,Buttons.LeftTrigger,Buttons.RightThumbstickUp, Buttons.RightThumbstickDown,Buttons.RightThumbstickRight, Buttons.RightThumbstickLeft};
