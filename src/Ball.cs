@@ -328,57 +328,57 @@ namespace PRIRATIX
             float thickness = 1.4f;
             float outsize = 3.5f;
             // if you are in the X
-            if (Math.Abs(pos.X) > .61f)
+            if (Math.Abs(pos.X) > Field.HALF_GOAL_WIDTH)
             {
                 failGoalNormal = new Vector3(-Math.Sign(pos.X), 0, 0);
                 return false;
             }
             // if you are above the goal
-            if (pos.Y > 1.22f)
+            if (pos.Y > Field.GOAL_HEIGHT)
             {
                 failGoalNormal = new Vector3(0, -1, 0);
                 return false;
             }
             if (pos.Z < 0)
             {
-                if (pos.Z > -24.98f)
+                if (pos.Z > Field.NEG_GOAL_Z)
                 {
                     failGoalNormal = new Vector3(0, 0, -1);
                     return false;
                 }
-                if (pos.Z < -24.98f - thickness)
+                if (pos.Z < Field.NEG_GOAL_Z - thickness)
                 {
                     failGoalNormal = new Vector3(0, 0, 1);
                     return false;
                 }
 
                 // PER quad check
-                if (!UpSideOfPlane(pos, new Vector3(-.61f, 0, -24.98f), new Vector3(outsize, 0, 1)))
+                if (!UpSideOfPlane(pos, new Vector3(-Field.HALF_GOAL_WIDTH, 0, Field.NEG_GOAL_Z), new Vector3(outsize, 0, 1)))
                     return false;
-                if (!UpSideOfPlane(pos, new Vector3(.61f, 0, -24.98f), new Vector3(-outsize, 0, 1)))
+                if (!UpSideOfPlane(pos, new Vector3(Field.HALF_GOAL_WIDTH, 0, Field.NEG_GOAL_Z), new Vector3(-outsize, 0, 1)))
                     return false;
-                if (!UpSideOfPlane(pos, new Vector3(0, 1.22f, -24.98f), new Vector3(0, -1.3f, 1)))
+                if (!UpSideOfPlane(pos, new Vector3(0, Field.GOAL_HEIGHT, Field.NEG_GOAL_Z), new Vector3(0, -1.3f, 1)))
                     return false;
             }
             else
             {
-                if (pos.Z < 25.1f)
+                if (pos.Z < Field.POS_GOAL_Z)
                 {
                     failGoalNormal = new Vector3(0, 0, 1);
                     return false;
                 }
-                if (pos.Z > 25.1f + thickness)
+                if (pos.Z > Field.POS_GOAL_Z + thickness)
                 {
                     failGoalNormal = new Vector3(0, 0, -1);
                     return false;
                 }
 
                 // PER quad check
-                if (!UpSideOfPlane(pos, new Vector3(-.61f, 0, 25.1f), new Vector3(outsize, 0, -1)))
+                if (!UpSideOfPlane(pos, new Vector3(-Field.HALF_GOAL_WIDTH, 0, Field.POS_GOAL_Z), new Vector3(outsize, 0, -1)))
                     return false;
-                if (!UpSideOfPlane(pos, new Vector3(.61f, 0, 25.1f), new Vector3(-outsize, 0, -1)))
+                if (!UpSideOfPlane(pos, new Vector3(Field.HALF_GOAL_WIDTH, 0, Field.POS_GOAL_Z), new Vector3(-outsize, 0, -1)))
                     return false;
-                if (!UpSideOfPlane(pos, new Vector3(0, 1.22f, 25.1f), new Vector3(0, -1.3f, -1)))
+                if (!UpSideOfPlane(pos, new Vector3(0, Field.GOAL_HEIGHT, Field.POS_GOAL_Z), new Vector3(0, -1.3f, -1)))
                     return false;
             }
             return true;
@@ -423,17 +423,17 @@ namespace PRIRATIX
                 // goal physics
                 if (!GoalPhysics)
                 {
-                    if (prevcollide.Z > -24.98f && Position.Z < -24.98f ||
-                        prevcollide.Z < 25.1f && Position.Z > 25.1f)
+                    if (prevcollide.Z > Field.NEG_GOAL_Z && Position.Z < Field.NEG_GOAL_Z ||
+                        prevcollide.Z < Field.POS_GOAL_Z && Position.Z > Field.POS_GOAL_Z)
                     {
                         Vector3 dx = Position - prevcollide;
                         if (Math.Abs(dx.Z) > 0)
                         {
-                            float targetZ = prevcollide.Z < 0 ? -24.98f : 25.1f;
+                            float targetZ = prevcollide.Z < 0 ? Field.NEG_GOAL_Z : Field.POS_GOAL_Z;
                             PRIRATIXMath.SafeNormalize(dx);
                             float param = (targetZ - prevcollide.Z) / dx.Z;
                             Vector3 goal = prevcollide + dx * param;
-                            if (Math.Abs(goal.X) < 0.61f && goal.Y < 1.22f)
+                            if (Math.Abs(goal.X) < Field.HALF_GOAL_WIDTH && goal.Y < Field.GOAL_HEIGHT)
                             {
                                 GoalPhysics = true;
                                 Position = goal;
@@ -467,9 +467,9 @@ namespace PRIRATIX
                         * PRIRATIXMath.SafeNormalize(failGoalNormal);
                 }
 
-                if (Position.X - Radius < -13.5f && Velocity.X < 0)
+                if (Position.X - Radius < Field.MIN_X && Velocity.X < 0)
                 {
-                    Position.X = -13.5f + Radius;
+                    Position.X = Field.MIN_X + Radius;
                     Velocity.X *= -0.36f;
                     Velocity.Z *= 0.36f;
                     foreach (Actor A in ActorManager.AllActors)
@@ -477,9 +477,9 @@ namespace PRIRATIX
                         A.Brain.State.OnBallBounce();
                     }
                 }
-                if (Position.X + Radius > 13.5f && Velocity.X > 0)
+                if (Position.X + Radius > Field.MAX_X && Velocity.X > 0)
                 {
-                    Position.X = 13.5f - Radius;
+                    Position.X = Field.MAX_X - Radius;
                     Velocity.X *= -0.36f;
                     Velocity.Z *= 0.36f;
                     foreach (Actor A in ActorManager.AllActors)
@@ -487,9 +487,9 @@ namespace PRIRATIX
                         A.Brain.State.OnBallBounce();
                     }
                 }
-                if (Position.Z - Radius < -30 && Velocity.Z < 0)
+                if (Position.Z - Radius < Field.MIN_Z && Velocity.Z < 0)
                 {
-                    Position.Z = -30 + Radius;
+                    Position.Z = Field.MIN_Z + Radius;
                     Velocity.Z *= -0.36f;
                     Velocity.X *= 0.36f;
                     foreach (Actor A in ActorManager.AllActors)
@@ -497,9 +497,9 @@ namespace PRIRATIX
                         A.Brain.State.OnBallBounce();
                     }
                 }
-                if (Position.Z + Radius > 30 && Velocity.Z > 0)
+                if (Position.Z + Radius > Field.MAX_Z && Velocity.Z > 0)
                 {
-                    Position.Z = 30 - Radius;
+                    Position.Z = Field.MAX_Z - Radius;
                     Velocity.Z *= -0.36f;
                     Velocity.X *= 0.36f;
                     foreach (Actor A in ActorManager.AllActors)
@@ -508,13 +508,13 @@ namespace PRIRATIX
                     }
                 }
 
-                Vector3 smallBound = new Vector3(13.5f, 0, 30);
+                Vector3 smallBound = new Vector3(Field.MAX_X, 0, Field.MAX_Z);
 
-                if (Math.Abs(Position.X) > smallBound.X - 7 && Math.Abs(Position.Z) > smallBound.Z - 7)
+                if (Math.Abs(Position.X) > smallBound.X - Field.CORNER_RADIUS && Math.Abs(Position.Z) > smallBound.Z - Field.CORNER_RADIUS)
                 {
-                    Vector3 cornercenter = new Vector3((smallBound.X - 7) * Math.Sign(Position.X), 0, (smallBound.Z - 7) * Math.Sign(Position.Z));
+                    Vector3 cornercenter = new Vector3((smallBound.X - Field.CORNER_RADIUS) * Math.Sign(Position.X), 0, (smallBound.Z - Field.CORNER_RADIUS) * Math.Sign(Position.Z));
                     Vector3 off = Position - cornercenter;
-                    float max = 7 - Radius * 4.0f;
+                    float max = Field.CORNER_RADIUS - Radius * 4.0f;
                     if (off.LengthSquared() > max * max)
                     {
                         off = PRIRATIXMath.SafeNormalize(off);

@@ -119,7 +119,7 @@ namespace PRIRATIX
             Vector3 end = vSpot;
 
             //too short a pass
-            if ((start - end).LengthSquared() < 25 && Math.Abs(start.X) < 13.5f)
+            if ((start - end).LengthSquared() < 25 && Math.Abs(start.X) < Field.MAX_X)
             {
                 return 1.0f;
             }
