@@ -417,7 +417,7 @@ namespace PRIRATIX
                 }
                 else
                 {
-                    Velocity.Y -= 9.8f * MainGame.ElapsedTime;
+                    Velocity.Y -= GRAVITY * MainGame.ElapsedTime;
                 }
 
                 // goal physics
