@@ -62,7 +62,7 @@ namespace PRIRATIX
         /// Holds each sphere's offset from its bone at the same index as the sphere in
         /// PrimitiveList; the 14 slots cover a goalie's full set.
         /// </summary>
-        private Vector3[] BoneOffset = new Vector3[14];
+        private Vector3[] BoneOffset = new Vector3[NUM_PHYSICS_SPHERES];
 
         Actor m_Client;
         public Actor Client
@@ -663,13 +663,13 @@ namespace PRIRATIX
                 // Corners are rounded with radius 7: beyond |X| 6.25 and |Z| 23, a player is kept
                 // within 7 minus r of the corner's center. For example, with r 0.34, a player at
                 // (13,0,29.5) is 9.37 from (6.25,0,23) and is pulled back to 6.66 along that line.
-                if (Math.Abs(playerPos[i].X)>maxFieldConstraint.X -7f &&Math.Abs( playerPos[i].Z)> maxFieldConstraint.Z - 7f)
+                if (Math.Abs(playerPos[i].X)>maxFieldConstraint.X -Field.CORNER_RADIUS &&Math.Abs( playerPos[i].Z)> maxFieldConstraint.Z - Field.CORNER_RADIUS)
                 {
                     //Cockpits:
-                    center= new Vector3((maxFieldConstraint.X - 7f) * Math.Sign(playerPos[i].X), 0, (maxFieldConstraint.Z - 7f) * Math.Sign(playerPos[i].Z));
+                    center= new Vector3((maxFieldConstraint.X - Field.CORNER_RADIUS) * Math.Sign(playerPos[i].X), 0, (maxFieldConstraint.Z - Field.CORNER_RADIUS) * Math.Sign(playerPos[i].Z));
 
                     positionDelta = playerPos[i] - center;
-                    rad = 7f-playerRadiusScaled;                  
+                    rad = Field.CORNER_RADIUS-playerRadiusScaled;                  
                     if (positionDelta.LengthSquared() >rad*rad )
                     {
                         positionDelta =PRIRATIXMath.SafeNormalize( positionDelta);
@@ -680,14 +680,14 @@ namespace PRIRATIX
 
                 // Keep players away from the goal
 
-                back = 25.1f;
+                back = Field.POS_GOAL_Z;
                 fwd = 26.32f;
                 // The goal-box bounds depend on which end the player is in: Z 25.1 to 26.32 at the
                 // positive end and -26.2 to -24.98 at the negative end.
                 if (playerPos[i].Z < 0)
                 {
                     back = -26.2f;
-                    fwd = -24.98f;
+                    fwd = Field.NEG_GOAL_Z;
                 }
 
                 // When the team Direction and the player's Z have opposite signs, a square box is
