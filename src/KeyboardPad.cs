@@ -89,9 +89,8 @@ namespace PRIRATIX
             map.Remove(Actions.MENU_ACCEPT_NOT_MOUSE);
             map.Remove(Actions.PAUSE);
 
-            foreach (var k in map.Keys)
+            foreach (Actions a in map.Keys)
             {
-                var a = (Actions)k;
                 m_actionMap[(int)a] = (Keys)map[a];
             }
         }

@@ -227,7 +227,7 @@ namespace PRIRATIX
 
             if (determinant >= 0f)
             {
-                float sqrtDet = (float)Math.Sqrt((double)determinant);
+                float sqrtDet = (float)Math.Sqrt(determinant);
 
                 float den = 1f / (2f * a);
 

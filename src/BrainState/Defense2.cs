@@ -426,7 +426,7 @@ namespace PRIRATIX.BrainState
             float minDist = distToBall * 1.5f;
             ballDir = PRIRATIXMath.SafeNormalize( ballDir );
 
-            float timeBonus = MathHelper.Clamp( (float)(MainGame.GameTimeStamp - handler.GotBallTimeStamp) / 1000f, 0, 10 );
+            float timeBonus = MathHelper.Clamp( (MainGame.GameTimeStamp - handler.GotBallTimeStamp) / 1000f, 0, 10 );
 
             // Don't let him walk around behind net.
             if( BallIn( ANY_SIDE, BACK ) )
