@@ -1130,10 +1130,9 @@ namespace PRIRATIX
                 }
                 if (Client.Brain.IsCatchingPass)
                     m_TurnRate *= 2.0f;
-                float TURNRATE = m_TurnRate;
 
-                turnAmount = MathHelper.Clamp(turnAmount, -TURNRATE * MainGame.ElapsedTime,
-                                                                        TURNRATE * MainGame.ElapsedTime);
+                turnAmount = MathHelper.Clamp(turnAmount, -m_TurnRate * MainGame.ElapsedTime,
+                                                                        m_TurnRate * MainGame.ElapsedTime);
                 m_Heading += turnAmount;
 
                 if (m_Heading < 0)

@@ -34,8 +34,7 @@ namespace PRIRATIX.BrainState
                 translate.Y = 0;
                 //this is our approx. matrix-inverse
                 translate = PRIRATIXMath.SafeNormalize(translate);
-                float translatedTarget = translate.X;
-                targetpos.X = translatedTarget * 1.05f;
+                targetpos.X = translate.X * 1.05f;
 
                 Brain.MoveTo(targetpos);
                 if (CNS.IsFreeToMove())

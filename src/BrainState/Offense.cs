@@ -406,8 +406,7 @@ namespace PRIRATIX.BrainState
 
                     foreach (Actor opponent in Client.OtherTeam.Players)
                     {
-                        float single = Math.Min(16, (opponent.Position - current).LengthSquared());
-                        thisTotal += single;
+                        thisTotal += Math.Min(16, (opponent.Position - current).LengthSquared());
                     }
 
                     thisTotal += PRIRATIXMath.RandomFloat(0f, 0.5f);
