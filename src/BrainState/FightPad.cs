@@ -42,22 +42,22 @@ namespace PRIRATIX.BrainState
             CheckConnected();
             CNS.FaceBall = false;
 
-            Vector3 movementLeft = GamePlay.MainCamera.Right;
-            movementLeft.Y = 0;
-            movementLeft.Normalize();
-            if (float.IsNaN(movementLeft.X))
-                movementLeft = Vector3.Zero;
-            Vector3 movementRight = movementLeft * m_Pad.RightStick.X;
-            movementLeft *= m_Pad.LeftStick.X;
+            Vector3 leftStickHoriz = GamePlay.MainCamera.Right;
+            leftStickHoriz.Y = 0;
+            leftStickHoriz.Normalize();
+            if (float.IsNaN(leftStickHoriz.X))
+                leftStickHoriz = Vector3.Zero;
+            Vector3 rightStickHoriz = leftStickHoriz * m_Pad.RightStick.X;
+            leftStickHoriz *= m_Pad.LeftStick.X;
 
-            Vector3 movementUp = GamePlay.MainCamera.Up;
-            movementUp.Y = 0;
-            movementUp = PRIRATIXMath.SafeNormalize(movementUp);
-            Vector3 movementDown = movementUp * -m_Pad.RightStick.Y;
-            movementUp *= -m_Pad.LeftStick.Y;
+            Vector3 leftStickVert = GamePlay.MainCamera.Up;
+            leftStickVert.Y = 0;
+            leftStickVert = PRIRATIXMath.SafeNormalize(leftStickVert);
+            Vector3 rightStickVert = leftStickVert * -m_Pad.RightStick.Y;
+            leftStickVert *= -m_Pad.LeftStick.Y;
 
-            Vector3 movementLeftStick = movementUp + movementLeft;
-            Vector3 movementRightStick = movementDown + movementRight;
+            Vector3 movementLeftStick = leftStickVert + leftStickHoriz;
+            Vector3 movementRightStick = rightStickVert + rightStickHoriz;
 
             if (movementLeftStick.LengthSquared() > 0.5f)
                 movementLeftStick.Normalize();
