@@ -255,7 +255,7 @@ namespace PRIRATIX.BrainState
 
         private void Formation212()
         {
-            float prevBallZ = Ball.Position.Z * -Client.MyTeam.Direction;
+            float ballZ = Ball.Position.Z * -Client.MyTeam.Direction;
             float z = Position.Z * -Client.MyTeam.Direction;
             bool opponentHasBall = false;
             bool attackerHasFreeLane = false;
@@ -278,8 +278,8 @@ namespace PRIRATIX.BrainState
                 {
                     MarkBallHandler();
                 }
-                else if( BallIn( MIDDLE_LANE, DEEP ) && prevBallZ > 20 &&
-                    prevBallZ < Math.Abs( MyTeam.GoalPosition.Z ) + 1 )
+                else if( BallIn( MIDDLE_LANE, DEEP ) && ballZ > 20 &&
+                    ballZ < Math.Abs( MyTeam.GoalPosition.Z ) + 1 )
                 {
 
                     // In dangerous area
@@ -303,7 +303,7 @@ namespace PRIRATIX.BrainState
                 {
                     CoverArea( MY_SIDE, DEEP );
                 }
-                else if( BallIn( OTHER_SIDE, FRONT ) && prevBallZ < Math.Abs( MyTeam.GoalPosition.Z ) + 1 )
+                else if( BallIn( OTHER_SIDE, FRONT ) && ballZ < Math.Abs( MyTeam.GoalPosition.Z ) + 1 )
                 {
                     CoverArea( MIDDLE_LANE, DEEP );
                 }
@@ -318,14 +318,14 @@ namespace PRIRATIX.BrainState
             // OTHER_WING - OTHER_WING middle lane
             else if( Client.Role == ActorRole.WingL || Client.Role == ActorRole.WingR )
             {
-                if( prevBallZ < 20 )
+                if( ballZ < 20 )
                 {
                     if( attackerHasFreeLane )
                     {
                         BallIn( MIDDLE_LANE, FRONT );
                     }
                 }
-                if( prevBallZ < 20 && BallIn( MY_WING, ANY_DEPTH ) )
+                if( ballZ < 20 && BallIn( MY_WING, ANY_DEPTH ) )
                 {
                     MarkBallHandler();
                     return;
@@ -337,13 +337,13 @@ namespace PRIRATIX.BrainState
                     MarkBallHandler();
                     return;
                 }
-                else if( prevBallZ > 15 )
+                else if( ballZ > 15 )
                 {
                     CoverArea( MY_SIDE, 10, 20 );
                 }
-                else if( prevBallZ + 4 > z )
+                else if( ballZ + 4 > z )
                 {
-                    CoverArea( MY_SIDE, prevBallZ + 4, prevBallZ + 10 );
+                    CoverArea( MY_SIDE, ballZ + 4, ballZ + 10 );
                 }
                 else if( opponentHasBall )
                 {
@@ -352,7 +352,7 @@ namespace PRIRATIX.BrainState
                 }
                 else
                 {
-                    CoverArea( MY_SIDE, prevBallZ, prevBallZ + 10 );
+                    CoverArea( MY_SIDE, ballZ, ballZ + 10 );
                 }
             }
 
@@ -366,17 +366,17 @@ namespace PRIRATIX.BrainState
                     MarkBallHandler();
                     return;
                 }
-                else if( prevBallZ < -5 )
+                else if( ballZ < -5 )
                 {
                     CoverArea( MIDDLE_LANE, MIDFIELD );
                 }
-                else if( prevBallZ + 4 > 20 )
+                else if( ballZ + 4 > 20 )
                 {
                     CoverArea( MIDDLE_LANE, 15, 25 );
                 }
-                else if( prevBallZ + 4 > z )
+                else if( ballZ + 4 > z )
                 {
-                    CoverArea( MIDDLE_LANE, prevBallZ + 4, prevBallZ + 10 );
+                    CoverArea( MIDDLE_LANE, ballZ + 4, ballZ + 10 );
                 }
                 else if( opponentHasBall )
                 {
@@ -384,7 +384,7 @@ namespace PRIRATIX.BrainState
                 }
                 else
                 {
-                    CoverArea( MIDDLE_LANE, (prevBallZ + 5), prevBallZ + 10 );
+                    CoverArea( MIDDLE_LANE, (ballZ + 5), ballZ + 10 );
                 }
             }
         }
