@@ -151,14 +151,14 @@ namespace PRIRATIX
             }
 
             Team team;
-            int ide;
+            int idx;
 
             team = GamePlay.Get().HomeTeam;
-            for (ide = 0; ide < team.ControlPads.Count; ide++)
-                Actors[1 + ide].Brain.SetStateSpecific(new PadControlled(team.ControlPads[ide]));
+            for (idx = 0; idx < team.ControlPads.Count; idx++)
+                Actors[1 + idx].Brain.SetStateSpecific(new PadControlled(team.ControlPads[idx]));
             team = GamePlay.Get().VisitorTeam;
-            for (ide = 0; ide < team.ControlPads.Count; ide++)
-                Actors[7 + ide].Brain.SetStateSpecific(new PadControlled(team.ControlPads[ide]));
+            for (idx = 0; idx < team.ControlPads.Count; idx++)
+                Actors[7 + idx].Brain.SetStateSpecific(new PadControlled(team.ControlPads[idx]));
 
             Ball.Owner = ballTeam.Players[1];
             Ball.Owner.Position = new Vector3(0, 0, -Ball.Owner.MyTeam.Direction * 10);
