@@ -53,11 +53,11 @@ namespace PRIRATIX
                     }
                     else if ( mesh == ActorManager.m_ShortsMesh )
                     {
-                        texParameter.SetValue( ActorManager.m_ShortsRenderTargets[ index / 6 ] );
+                        texParameter.SetValue( ActorManager.m_ShortsRenderTargets[ index / Team.NUM_PLAYERS_PER_TEAM ] );
                     }
                     else if ( mesh == ActorManager.m_HelmetMesh )
                     {
-                        texParameter.SetValue( ActorManager.m_HelmetRenderTargets[ index / 6 ] );
+                        texParameter.SetValue( ActorManager.m_HelmetRenderTargets[ index / Team.NUM_PLAYERS_PER_TEAM ] );
                     }
                     else
                     {
