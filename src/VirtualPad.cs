@@ -14,7 +14,7 @@ namespace PRIRATIX
 {
   public abstract class VirtualPad
 	{
-    protected const int NUM_ACTIONS = 21;
+    protected const int NUM_ACTIONS = (int)Actions.NUM_ACTIONS;
 
     public abstract bool IsDown(Actions action);
     public abstract bool WasDown(Actions action);
