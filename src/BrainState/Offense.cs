@@ -368,8 +368,7 @@ namespace PRIRATIX.BrainState
             float thisTotal = 0f;
             Vector3 ret = startPosition;
 
-            Vector3 tempExpire = startPosition-m_LastCenterSpot;
-            if (tempExpire.LengthSquared() <= (2 * 2) && m_LastOpenSpotExpireTime > MainGame.GameTimeStamp)
+            if ((startPosition-m_LastCenterSpot).LengthSquared() <= (2 * 2) && m_LastOpenSpotExpireTime > MainGame.GameTimeStamp)
             {
                 return m_CurrentDestination;
             }
