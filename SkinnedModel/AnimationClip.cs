@@ -28,17 +28,15 @@ namespace SkinnedModel
     /// </summary>
     public class AnimationClip
     {
-        public List<Keyframe> keyframesValue;
-
         public AnimationClip(float duration, List<Keyframe> keyframes)
         {
             Duration = duration;
-            keyframesValue = keyframes;
+            Keyframes = keyframes;
             Notes = new List<object>();
         }
 
         public float Duration { get; private set; }
-        public List<Keyframe> Keyframes { get { return keyframesValue; } }
+        public List<Keyframe> Keyframes { get; private set; }
         public List<object> Notes { get; set; }
         public bool IsReactionAnim { get; set; }
 
@@ -47,8 +45,8 @@ namespace SkinnedModel
         /// </summary>
         public AnimationClip Clone()
         {
-            List<Keyframe> keyframes = new List<Keyframe>(keyframesValue.Count);
-            foreach (Keyframe k in keyframesValue)
+            List<Keyframe> keyframes = new List<Keyframe>(Keyframes.Count);
+            foreach (Keyframe k in Keyframes)
                 keyframes.Add(new Keyframe(k.Bone, k.Time, k.Transform));
             AnimationClip clip = new AnimationClip(Duration, keyframes);
             clip.Notes = new List<object>(Notes);

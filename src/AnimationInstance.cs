@@ -244,9 +244,9 @@ namespace PRIRATIX
         /// </summary>
         Vector3 GetDefaultLastTranslation()
         {
-            if (currentClipValue.keyframesValue[0].Bone == GROUND_CONTROLLER_BONE)
+            if (currentClipValue.Keyframes[0].Bone == GROUND_CONTROLLER_BONE)
             {
-                return currentClipValue.keyframesValue[0].Transform.Translation;
+                return currentClipValue.Keyframes[0].Transform.Translation;
             }
             else
             {
